@@ -1,0 +1,60 @@
+using System;
+
+namespace Project_Live.Classes.Types
+{
+    public class elementPosition
+    {
+        private double _x = 0d;
+        private double _y = 0d;
+        
+        public double x
+        {
+            get
+            {
+                return this._x;
+            }
+            set
+            {
+                this._x = value;
+            }
+        }
+        
+        public double y
+        {
+            get
+            {
+                return this._y;
+            }
+            set
+            {
+                this._y = value;
+            }
+        }
+        public elementPosition() { }
+        public elementPosition(double x, double y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        /// <summary>
+        /// Parses "x,y" like elementMargin. A bad or out-of-range part leaves x and y unchanged
+        /// instead of throwing. A missing comma still throws, because Substring runs outside the
+        /// try.
+        /// </summary>
+        public void setFromString(string a) {
+            int tx;
+            int ty;
+            string xText = a.Substring(0,a.IndexOf(','));
+            string yText = a.Substring(a.IndexOf(',')+1);
+            try {
+                 tx = Convert.ToInt16(xText);
+                 ty = Convert.ToInt16(yText);
+            } catch (Exception) {
+                return;
+            }
+            this.x = tx;
+            this.y = ty;
+        }
+    }
+}

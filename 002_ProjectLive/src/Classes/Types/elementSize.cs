@@ -1,0 +1,49 @@
+using System;
+
+namespace Project_Live.Classes.Types
+{
+    public class elementSize
+    {
+        private double _x = 0d;
+        private double _y = 0d;
+        
+        public double x {
+            get {
+                return this._x;
+            }
+            set {
+                this._x = value;
+            }
+        }
+
+        public double y {
+            get {
+                return this._y;
+            }
+            set {
+                this._y = value;
+             }
+        }
+        
+        public elementSize() {
+            
+        }
+
+        public elementSize(double x, double y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        /// <summary>
+        /// Parses "x,y" with parts that fit Int16, e.g. "300,200". A missing comma or a bad number
+        /// throws and leaves the size unchanged.
+        /// </summary>
+        public void setFromString(string a) {
+            short xValue = Convert.ToInt16(a.Substring(0,a.IndexOf(',')));
+            short yValue = Convert.ToInt16(a.Substring(a.IndexOf(',')+1));
+            this.x = xValue;
+            this.y = yValue;
+        }
+    }
+}
