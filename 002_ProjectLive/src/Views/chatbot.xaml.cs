@@ -2,6 +2,7 @@ using CefSharp;
 using Project_Live.Classes;
 using Project_Live.Classes.Chatbot;
 using Project_Live.Classes.Custom_Controls;
+using Project_Live.Enums;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -433,7 +434,7 @@ namespace Project_Live.Views
 				Storyboard s = (Storyboard)BotTabControl.Resources["CollapseItem"];
 				DoubleAnimation da = (DoubleAnimation)s.Children[0];
 				Storyboard.SetTarget(da, AdminCommandsConfigContainer);
-				da.From = AdminCommandsConfigStackPanel.ActualHeight;
+				da.From = AdminCommandsConfigContainer.ActualHeight;
 				BeginStoryboard(s);
 			}
 		}

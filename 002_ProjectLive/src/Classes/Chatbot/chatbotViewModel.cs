@@ -360,7 +360,7 @@ namespace Project_Live.Classes.Chatbot
             config.timers.Insert(0, timer);
             if (!string.IsNullOrEmpty(timerSearchText))
             {
-                filterCommands(timerSearchText);
+                filterTimers(timerSearchText);
             }
             serializeConfig();
         }
@@ -371,7 +371,7 @@ namespace Project_Live.Classes.Chatbot
             serializeConfig();
             if (!string.IsNullOrEmpty(timerSearchText))
             {
-                filterCommands(timerSearchText);
+                filterTimers(timerSearchText);
             }
         }
 
