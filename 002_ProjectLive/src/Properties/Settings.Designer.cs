@@ -225,7 +225,7 @@ namespace Project_Live.Properties {
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute(" MB")]
+        [global::System.Configuration.DefaultSettingValueAttribute(" GB")]
         public string VASSuffix {
             get {
                 return ((string)(this["VASSuffix"]));

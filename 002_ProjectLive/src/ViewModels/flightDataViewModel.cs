@@ -1166,7 +1166,7 @@ namespace Project_Live.ViewModels
                 {
                     // Subscribers run before dtg and ETA are recalculated, so they see the
                     // previous tick's values.
-                    FlightProgressChanged.Invoke(this, new EventArgs()); //run the excuted function from subscriber class.
+                    FlightProgressChanged?.Invoke(this, new EventArgs()); //run the excuted function from subscriber class.
                     if (!depSameAsArrival)
                     {
                         dtgInt = getDistance(data.planeLat, data.planeLong, arrLat, arrLong);

@@ -1,0 +1,105 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+using Project_Live.Classes.SimDataGetters;
+using Project_Live.Models;
+using Project_Live.ViewModels;
+using Xunit;
+
+namespace ProjectLive.Tests
+{
+    public class FlightDataTests
+    {
+        /// <summary>
+        /// A view model over the airports.csv beside this file. The view model reads a fixed
+        /// Windows path, which under Mono is one file name in the current folder.
+        /// </summary>
+        private static flightDataViewModel newViewModel([CallerFilePath] string thisFile = "")
+        {
+            File.Copy(Path.Combine(Path.GetDirectoryName(thisFile), "airports.csv"),
+                "C:\\TORVOLIA Software\\IxmeRix Studio\\airports.csv", true);
+            var vm = new flightDataViewModel();
+            // Each tick ends in the chatbot, which needs WPF.
+            vm.updateTimer.Stop();
+            return vm;
+        }
+
+        [Theory]
+        [InlineData("kjfk", "John F Kennedy International Airport", 40.639801)]
+        [InlineData("XTST", "Lake, Hill", 10.5)]
+        [InlineData("EGLL", "Heathrow (later row)", 51.47)]
+        public void preDep_looks_up_the_airport(string code, string name, double lat)
+        {
+            var vm = newViewModel();
+            vm.preDep = code;
+            Assert.True(vm.isValidDep);
+            Assert.Equal(name, vm.depName);
+            Assert.Equal(lat, vm.preDepLat);
+        }
+
+        [Fact]
+        public void a_code_of_two_letters_keeps_the_last_lookup()
+        {
+            var vm = newViewModel();
+            vm.preDep = "KJFK";
+            vm.preDep = "EG";
+            Assert.True(vm.isValidDep);
+            Assert.Equal("John F Kennedy International Airport", vm.depName);
+            Assert.Null(vm.getIcao("EG").airportName);
+        }
+
+        [Theory]
+        [InlineData("ZZZZ", "EGLL", "The ICAO ZZZZ is not valid.")]
+        [InlineData("EGLL", "QQQQ", "The ICAO QQQQ is not valid.")]
+        public void setFlight_refuses_an_unknown_airport(string dep, string arr, string message)
+        {
+            var vm = newViewModel();
+            vm.preDep = dep;
+            vm.preArr = arr;
+            var result = vm.setFlight();
+            Assert.False(result.Item1);
+            Assert.Equal(message, result.Item2);
+            Assert.False(vm.isFlightSet);
+            Assert.Null(vm.dep);
+        }
+
+        [Fact]
+        public void getDistance_gives_great_circle_nautical_miles()
+        {
+            Assert.Equal(60.04, flightDataViewModel.getDistance(0, 0, 1, 0), 2);
+            Assert.Equal(0, flightDataViewModel.getDistance(51.47, -0.46, 51.47, -0.46));
+            Assert.Equal(2991, flightDataViewModel.getDistance(51.4706, -0.461941, 40.639801, -73.7789), 0);
+        }
+
+        [Theory]
+        [InlineData(150, 600, 0.75)]
+        [InlineData(0, 600, 1)]
+        [InlineData(700, 600, 0)]
+        [InlineData(0, 0, 0)]
+        public void getFlightPercent_is_the_share_flown(double dtg, double total, double expected)
+        {
+            Assert.Equal(expected, newViewModel().getFlightPercent(dtg, total));
+        }
+
+        [Theory]
+        [InlineData(300, 450, 40)]
+        [InlineData(300, 0, 0)]
+        public void distanceToMinutes_divides_distance_to_go_by_ground_speed(double dtg, double groundSpeed, int minutes)
+        {
+            var vm = newViewModel();
+            vm.data = new flightDataModel { groundSpeed = groundSpeed };
+            vm.dtgInt = dtg;
+            Assert.Equal(minutes, vm.distanceToMinutes());
+        }
+
+        [Fact]
+        public void FSUIPC_without_a_simulator_is_not_connected_and_reads_nothing()
+        {
+            var getter = new FSUIPCDataGetter();
+            Assert.False(getter.tryConnect());
+            var data = getter.getFlightData();
+            Assert.Equal(0, data.altitude);
+            Assert.False(data.canGetFramerate);
+            Assert.Null(data.aircraftType);
+        }
+    }
+}
