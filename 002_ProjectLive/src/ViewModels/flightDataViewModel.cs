@@ -82,6 +82,8 @@ namespace Project_Live.ViewModels
         private const string dataUrl = "https://ourairports.com/data/airports.csv";
         public bool hasReachedCruise;
         private const string airportDbLoc = "C:\\TORVOLIA Software\\IxmeRix Studio\\airports.csv";
+        // Airports the installer adds to the downloaded list.
+        private const string airportExtraLoc = "C:\\TORVOLIA Software\\IxmeRix Studio\\airportsExtra.csv";
         private WebClient wc = new WebClient();
         private Dictionary<string, airport> airports = new Dictionary<string, airport>();
         public bool isMsfsSetup
@@ -884,6 +886,8 @@ namespace Project_Live.ViewModels
                     // Validity flags already set stay as they are until the next edit of preDep or
                     // preArr.
                     File.WriteAllText(airportDbLoc, e.Result);
+                    // The extra file starts with a column header like the downloaded one.
+                    AddToDatabase(File.ReadAllLines(airportExtraLoc).Skip(1).ToArray());
                     buildDict();
                     dataPercentText = "Database Updated";
                 };

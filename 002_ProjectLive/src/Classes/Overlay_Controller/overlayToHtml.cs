@@ -461,7 +461,7 @@ namespace Project_Live.Classes.Overlay_Controller
                     }
                     break;
                 case PropertyType.Loop:
-                    isSet = "loop";
+                    isSet = s == "true" ? "loop" : "";
                     break;
                 case PropertyType.BrowserUri:
                     isSet = "src=\"" + s + "\"";
