@@ -15,7 +15,7 @@ using Color = System.Windows.Media.Color;
 using Point = System.Drawing.Point;
 using Vector = System.Windows.Vector;
 using TextBox = System.Windows.Controls.TextBox;
-using Cursor = System.Windows.Forms.Cursor;
+using FormsCursor = System.Windows.Forms.Cursor;
 
 
 namespace Project_Live.Classes.Custom_Controls
@@ -164,7 +164,7 @@ namespace Project_Live.Classes.Custom_Controls
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                Color c = GetPixel(Cursor.Position);
+                Color c = GetPixel(FormsCursor.Position);
                 setColors(c);
             }
         }
@@ -172,7 +172,7 @@ namespace Project_Live.Classes.Custom_Controls
         private void Canv1_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             SelectionRectangle.Focus();
-            Color c = GetPixel(Cursor.Position);
+            Color c = GetPixel(FormsCursor.Position);
             setColors(c);
             
 
@@ -188,14 +188,14 @@ namespace Project_Live.Classes.Custom_Controls
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                Color c = GetPixel(Cursor.Position);
+                Color c = GetPixel(FormsCursor.Position);
                 selectionColor = c;
             }
         }
 
         private void UIElement_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            Color c = GetPixel(Cursor.Position);
+            Color c = GetPixel(FormsCursor.Position);
             selectionColor = c;
             
         }
