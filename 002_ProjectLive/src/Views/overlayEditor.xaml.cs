@@ -622,7 +622,7 @@ namespace Project_Live.Views
 
         private void ResizeBox(object sender, transformResizeEventArgs e)
         {
-            sendTransformData(true, selectedBox.transformWidth.ToString() + "," + selectedBox.transformHeight.ToString(), PropertyType.Size, selectedBox.Name);
+            sendTransformData(true, selectedBox.transformWidth.ToString(nfi) + "," + selectedBox.transformHeight.ToString(nfi), PropertyType.Size, selectedBox.Name);
         }
 
         private void sendTransformData(bool isTransforming, string value, PropertyType property, string name)
