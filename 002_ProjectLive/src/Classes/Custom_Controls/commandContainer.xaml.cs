@@ -15,6 +15,15 @@ namespace Project_Live.Classes.Custom_Controls
         public commandContainer()
         {
             InitializeComponent();
+            // A row the chatbot just added opens for editing once.
+            Loaded += (sender, e) =>
+            {
+                if (botCommand != null && botCommand.isNewCommand)
+                {
+                    botCommand.isNewCommand = false;
+                    EditClick(this, e);
+                }
+            };
         }
 
         public static readonly DependencyProperty BotCommandProperty = DependencyProperty.Register(

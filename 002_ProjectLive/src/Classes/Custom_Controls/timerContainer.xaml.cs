@@ -14,6 +14,15 @@ namespace Project_Live.Classes.Custom_Controls
         public timerContainer()
         {
             InitializeComponent();
+            // A row the chatbot just added opens for editing once.
+            Loaded += (sender, e) =>
+            {
+                if (botTimer != null && botTimer.isNewTimer)
+                {
+                    botTimer.isNewTimer = false;
+                    EditClick(this, e);
+                }
+            };
         }
 
         public static readonly DependencyProperty BotTimerProperty = DependencyProperty.Register(
