@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Windows;
 using Project_Live.Classes;
 using Project_Live.Properties;
@@ -34,6 +35,10 @@ namespace Project_Live
             flightVM.writeClosedText();
             flightVM.dataGetter?.closeConnection();
             globalFields._controller.StopServer();
+            // An update downloaded by the update box but not started from it is installed now,
+            // without starting the studio again.
+            if (globalFields.updatePending && !Settings.Default.IsUpdating)
+                Process.Start(Settings.Default.UpdatePath, "instantInstall doNotLaunch");
             base.OnExit(e);
         }
     }

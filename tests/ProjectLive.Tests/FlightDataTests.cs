@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Project_Live.Classes.SimDataGetters;
 using Project_Live.Models;
+using Project_Live.Properties;
 using Project_Live.ViewModels;
 using Xunit;
 
@@ -89,6 +91,23 @@ namespace ProjectLive.Tests
             vm.data = new flightDataModel { groundSpeed = groundSpeed };
             vm.dtgInt = dtg;
             Assert.Equal(minutes, vm.distanceToMinutes());
+        }
+
+        [Theory]
+        [InlineData(0, typeof(FSUIPCDataGetter))]
+        [InlineData(1, null)]
+        public void the_view_model_starts_without_the_SimConnect_assembly(int connectionType, Type getter)
+        {
+            Assert.False(File.Exists(AppDomain.CurrentDomain.BaseDirectory + "Microsoft.FlightSimulator.SimConnect.dll"));
+            Settings.Default.ConnectionType = connectionType;
+            try
+            {
+                Assert.Equal(getter, newViewModel().dataGetter?.GetType());
+            }
+            finally
+            {
+                Settings.Default.ConnectionType = 0;
+            }
         }
 
         [Fact]

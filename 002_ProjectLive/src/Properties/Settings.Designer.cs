@@ -333,7 +333,7 @@ namespace Project_Live.Properties {
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("1.0.0")]
+        [global::System.Configuration.DefaultSettingValueAttribute("0.1.9.3.3")]
         public string ApplicationVersion {
             get {
                 return ((string)(this["ApplicationVersion"]));

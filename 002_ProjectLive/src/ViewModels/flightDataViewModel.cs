@@ -151,15 +151,18 @@ namespace Project_Live.ViewModels
 
         public flightDataViewModel()
         {
-            // 0 selects FSUIPCDataGetter and 1 selects MSFSDataGetter. Any other value leaves
-            // dataGetter null, and every tick then ends in the catch in updateData.
+            // 0 selects FSUIPCDataGetter and 1 selects MSFSDataGetter once setUpMsfs has put the
+            // SimConnect files beside the exe (it takes effect after a restart). Any other value, or
+            // 1 before that setup, leaves dataGetter null, and every tick then ends in the catch in
+            // updateData.
             switch (Settings.Default.ConnectionType)
             {
                 case 0:
                     dataGetter = new FSUIPCDataGetter();
                     break;
                 case 1:
-                    dataGetter = new MSFSDataGetter();
+                    if (isMsfsSetup)
+                        dataGetter = newMsfsDataGetter();
                     break;
             }
             // Marks the app as running for other local tools. writeClosedText sets the marker back
@@ -734,6 +737,16 @@ namespace Project_Live.ViewModels
                 _dataGetter = value;
                 OnPropertyChanged("dataGetter");
             }
+        }
+
+        /// <summary>
+        /// Kept out of the constructor: compiling a method that names MSFSDataGetter loads the
+        /// SimConnect assembly, which is only beside the exe after setUpMsfs.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static ISimDataGetter newMsfsDataGetter()
+        {
+            return new MSFSDataGetter();
         }
 
         private void getMetar(object sender, ElapsedEventArgs e)
