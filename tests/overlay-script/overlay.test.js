@@ -59,17 +59,19 @@ function open(t, body, answers, bodyAttributes = '') {
 const landing = '<div class="DONOTCHANGETHIS" id="land"><div class="projectLiveLanding relativePosition" id="1">\r\n' +
     '    <img class="projectLiveLandingImage absolutePosition" id="landLandingRateImage" src="Assets\\0bg.png" />\r\n' +
     '    <p class="projectLiveLandingTextTop absolutePosition centeredText" style="top: 10%;" id="landLandingRateTextTop" >Landed</p>\r\n' +
-    '    <p class="projectLiveLandingTextBottom absolutePosition centeredText" style="top: 60%;" id="landLandingRateTextBottom" >$(landingrate) fpm</p></div></div>';
+    '    <p class="projectLiveLandingTextBottom absolutePosition centeredText" style="top: 60%;" id="landLandingRateTextBottom" > fpm</p></div></div>';
 
-test('fills the flight data spans in field order, the progress bar, custom texts and the live position', async t => {
+test('fills the flight data spans in field order, the progress bar, custom texts and a position that changes after loading', async t => {
     const spans = fields.map(name => '<span class="projectLiveText flightDataSOURCE' + name.toLowerCase() +
         ' DONOTCHANGETHIS" id="text' + name + '" ></span>').join('\r\n');
     const body = spans + '\r\n<span class="projectLiveText DONOTCHANGETHIS" id="greeting" >Hi</span>' +
         '\r\n<div class="projectLiveProgress DONOTCHANGETHIS" id="bar" >\r\n    <div class="projectLiveProgressFront relativePosition easeTransition" id="barProgressFront" style="height:100%;background-color:#ff0000;"></div>\r\n</div>';
     const answers = {};
-    answers[server + '/'] = answer(flightData({ flightPercentDouble: '0.25' }),
+    const reply = xy => answer(flightData({ flightPercentDouble: '0.25' }),
         'greeting@!!!!CUSTOMTEXTSEPARATOR!!!!@missing', 'Hello <b>\r\nthere@!!!!CUSTOMTEXTSEPARATOR!!!!@x',
-        'truetransformSeparator120.5,80transformSeparatorpositiontransformSeparatorbar');
+        'truetransformSeparator' + xy + 'transformSeparatorpositiontransformSeparatorbar');
+    // The studio still holds an earlier drag's position, which the page already shows.
+    answers[server + '/'] = reply('500,40');
     const page = open(t, body, answers);
     await page.served();
     const doc = page.doc;
@@ -79,6 +81,9 @@ test('fills the flight data spans in field order, the progress bar, custom texts
     });
     assert.strictEqual(doc.getElementById('barProgressFront').style.width, '25%');
     assert.strictEqual(doc.getElementById('greeting').innerHTML, 'Hello &lt;b&gt;<br>there');
+    assert.strictEqual(doc.getElementById('bar').style.left, '');
+    answers[server + '/'] = reply('120.5,80');
+    await page.served();
     assert.strictEqual(doc.getElementById('bar').style.left, '120.5px');
     assert.strictEqual(doc.getElementById('bar').style.top, '80px');
 });

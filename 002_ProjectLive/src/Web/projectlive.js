@@ -19,21 +19,23 @@
     // Null until the first flight data, so a page opened on the ground shows no landing.
     var wasOnGround = null;
     var wasTesting = false;
+    // Transform text of the last answer; null until the first, which the page's markup already shows.
+    var lastTransform = null;
 
     // Escapes text as htmlHelper.makeTextHtmlFriendly does for the texts written into the page.
     function toHtml(text) {
         return text.replace(/&/g, '&amp;').replace(/</g, '&lt;').replace(/>/g, '&gt;').replace(/\r?\n/g, '<br/>');
     }
 
-    // Shows every landing element with the rate in its bottom text, and hides it again after
-    // the seconds its inner div's id holds.
+    // Shows every landing element with the rate in front of its bottom text (the suffix
+    // overlayToHtml writes there), and hides it again after the seconds its inner div's id holds.
     function showLanding() {
         document.querySelectorAll('.projectLiveLanding').forEach(function (landing) {
             landing.querySelectorAll('.projectLiveLandingTextBottom').forEach(function (bottom) {
                 if (bottom.template === undefined) {
                     bottom.template = bottom.innerHTML;
                 }
-                bottom.innerHTML = bottom.template.split('$(landingrate)').join(landingRate);
+                bottom.innerHTML = toHtml(landingRate) + bottom.template;
             });
             landing.style.display = '';
             clearTimeout(landing.hideTimer);
@@ -104,7 +106,11 @@
         }
         showFlightData(parts[0]);
         showCustomTexts(parts[1].split(customTextSeparator), parts[2].split(customTextSeparator));
-        applyTransform(parts[3].split(transformSeparator));
+        // The studio keeps its last transform, so only one that changes while the page is open is applied.
+        if (lastTransform !== null && parts[3] !== lastTransform) {
+            applyTransform(parts[3].split(transformSeparator));
+        }
+        lastTransform = parts[3];
         var testing = parts[4] === '1';
         if (testing && !wasTesting) {
             showLanding();
