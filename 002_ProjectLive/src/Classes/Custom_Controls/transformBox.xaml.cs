@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 using Project_Live.Annotations;
 
 namespace Project_Live.Classes.Custom_Controls
@@ -68,9 +69,20 @@ namespace Project_Live.Classes.Custom_Controls
             get { return HandlesGrid.Children.OfType<Thumb>().Any(x => x.IsMouseOver); }
         }
 
+        /// <summary>
+        /// Told from the pointer's position over the canvas and the box's own centre, size and
+        /// rotation, so it also holds for a box made under the pointer a moment ago, for which
+        /// WPF's IsMouseOver is still false.
+        /// </summary>
         public bool IsMouseOverBox
         {
-            get { return IsMouseOver; }
+            get
+            {
+                Vector fromCentre = Mouse.GetPosition((IInputElement)Parent) - new Point(transformPositionX, transformPositionY);
+                // The pointer turned back by the box's rotation, in the box's own axes.
+                Point pointer = new RotateTransform(-transformRotation).Transform((Point)fromCentre);
+                return Math.Abs(pointer.X) <= transformWidth / 2 && Math.Abs(pointer.Y) <= transformHeight / 2;
+            }
         }
 
         /// <summary>

@@ -254,7 +254,7 @@ namespace Project_Live.Classes.Overlay_Controller
         /// </summary>
         string topStyle(string margin)
         {
-            return "top: " + (Convert.ToDouble(margin) * 100) + "%";
+            return "top: " + (Convert.ToDouble(margin, System.Globalization.CultureInfo.InvariantCulture) * 100).ToString(System.Globalization.CultureInfo.InvariantCulture) + "%";
         }
 
         /// <summary>
