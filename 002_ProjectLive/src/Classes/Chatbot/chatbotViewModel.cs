@@ -118,20 +118,29 @@ namespace Project_Live.Classes.Chatbot
                 }
             }
 
+            bindConfig();
+            if (config.isAuthenticated && !config.isPasswordEnabled)
+            {
+                loginToChat();
+            }
+
+        }
+
+        /// <summary>
+        /// Shows the current config's lists, hooks its timers and saves it on every change; run for
+        /// the loaded config and again for the one Reset makes.
+        /// </summary>
+        private void bindConfig()
+        {
             // Bind config events
             commands = config.commands;
             timers = config.timers;
             addTimerFireEventHandlers();
             config.timers.CollectionChanged += timers_CollectionChanged;
-            if (config.isAuthenticated && !config.isPasswordEnabled)
-            {
-                loginToChat();
-            }
             config.PropertyChanged += (o, e) =>
             {
                 serializeConfig();
             };
-
         }
 
         public static void ForceDeleteDirectory(string path)
@@ -1184,6 +1193,8 @@ namespace Project_Live.Classes.Chatbot
             {
 
             }
+            // A disposed timer cannot start again; the next login attaches its handlers to this one.
+            timer = new Timer(10);
             config.isPasswordEnabled = false;
             Unlinked?.Invoke(this, new EventArgs());
             unlinking = false;
@@ -1196,6 +1207,7 @@ namespace Project_Live.Classes.Chatbot
 
             config = new botConfig();
             config.commands = defaultCommands;
+            bindConfig();
             serializeConfig();
         }
 
@@ -2116,7 +2128,7 @@ namespace Project_Live.Classes.Chatbot
                 string inputCommand = message.Split(' ')[0];
                 inputCommand = !config.commandsCaseSensitive ? inputCommand.ToLower() : inputCommand;
                 string commandString = !config.commandsCaseSensitive ? command.activationText.ToLower() : command.activationText;
-                if (inputCommand.Equals(commandString))
+                if (command.isEnabled && inputCommand.Equals(commandString))
                 {
                     if (!command.isCoolingDown)
                     {
