@@ -1,9 +1,11 @@
 // Stand-in for CefSharp.Wpf (the embedded Chromium browser), which no registry serves here.
-// It renders nothing itself: it hosts WPF's own WebBrowser, navigates it to Address and
-// refreshes it on Reload, so the views that use it still show their page.
+// It renders nothing itself: it hosts Microsoft.Web.WebView2's WebView2CompositionControl, which
+// draws into WPF's own visuals (under the canvases laid over it, scaled by a Viewbox) and runs the
+// pages' scripts in Chromium; it navigates to Address and reloads on Reload.
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Microsoft.Web.WebView2.Wpf;
 
 namespace CefSharp
 {
@@ -19,7 +21,7 @@ namespace CefSharp.Wpf
             "Address", typeof(string), typeof(ChromiumWebBrowser),
             new PropertyMetadata(null, (d, e) => ((ChromiumWebBrowser)d).Navigate()));
 
-        private readonly WebBrowser browser = new WebBrowser();
+        private readonly WebView2CompositionControl browser = new WebView2CompositionControl();
 
         public ChromiumWebBrowser()
         {
@@ -32,18 +34,25 @@ namespace CefSharp.Wpf
             set { SetValue(AddressProperty, value); }
         }
 
+        /// <summary>
+        /// May be called from any thread: the work runs on the control's Dispatcher. Before a page
+        /// has loaded it navigates to Address.
+        /// </summary>
         public void Reload()
         {
-            if (browser.Source == null)
-                Navigate();
-            else
-                browser.Refresh();
+            browser.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (browser.CoreWebView2 == null)
+                    Navigate();
+                else
+                    browser.Reload();
+            }));
         }
 
         private void Navigate()
         {
             if (!string.IsNullOrEmpty(Address))
-                browser.Navigate(new Uri(Address, UriKind.RelativeOrAbsolute));
+                browser.Source = new Uri(Address);
         }
     }
 }
