@@ -1155,6 +1155,8 @@ namespace Project_Live.Classes.Chatbot
             twitchResponse botCreds = botCredentials;
             twitchResponse channelCreds = channelCredentials;
             ForceDeleteDirectory(credDirectory);
+            // The next sign-in is saved without the old password until one is set again.
+            entropy = defaultEntropy;
 
             // Remove authenticated status
             config.isAuthenticated = false;
@@ -1195,6 +1197,9 @@ namespace Project_Live.Classes.Chatbot
             }
             // A disposed timer cannot start again; the next login attaches its handlers to this one.
             timer = new Timer(10);
+            // Keep-alive checks started before the unlink are no longer current, so none logs in again.
+            botDisconnectToken += 1;
+            streamerDisconnectToken += 1;
             config.isPasswordEnabled = false;
             Unlinked?.Invoke(this, new EventArgs());
             unlinking = false;
@@ -1205,6 +1210,10 @@ namespace Project_Live.Classes.Chatbot
                 return;
             unlinkAuth();
 
+            foreach (var timer in config.timers)
+            {
+                timer.TimerFired -= timerFired;
+            }
             config = new botConfig();
             config.commands = defaultCommands;
             bindConfig();
@@ -1463,7 +1472,7 @@ namespace Project_Live.Classes.Chatbot
 
                 await Task.Delay(2000);
 
-                if (!receivedPongBot)
+                if (!receivedPongBot && myToken == botDisconnectToken)
                 {
                     reconnect(AccountType.Bot);
                 }
@@ -1481,7 +1490,7 @@ namespace Project_Live.Classes.Chatbot
 
                 await Task.Delay(2000);
 
-                if (!receivedPongStreamer)
+                if (!receivedPongStreamer && myToken == streamerDisconnectToken)
                 {
                     reconnect(AccountType.Channel);
                 }
@@ -2824,29 +2833,29 @@ namespace Project_Live.Classes.Chatbot
             competitionForced = true;
         }
 
-        private static twitchCommand flightCommand = new twitchCommand()
+        private static twitchCommand flightCommand => new twitchCommand()
         {
             activationText = "!flight",
             response = "$(departure) - $(arrival) | Distance to $(arrival): $(dtg)nm | ETA: $(eta) | Total distance: $(flightdistance)nm",
         };
-        private static twitchCommand statusCommand = new twitchCommand()
+        private static twitchCommand statusCommand => new twitchCommand()
         {
             activationText = "!status",
             response = "$(altitude)ft $(heading)° $(groundspeed)kts",
         };
-        private static twitchCommand metarCommand = new twitchCommand()
+        private static twitchCommand metarCommand => new twitchCommand()
         {
             activationText = "!metar",
             response = "$(urlfetch http://metar.vatsim.net/?id=$(query))",
             cooldown = 5
         };
-        private static twitchCommand chatbotCommand = new twitchCommand()
+        private static twitchCommand chatbotCommand => new twitchCommand()
         {
             activationText = "!chatbot",
             response = "IxmeRix Studio chatbot created by LorraDor (@soldetro). https://lorrador.example/",
         };
 
-        public static ObservableCollection<twitchCommand> defaultCommands = new ObservableCollection<twitchCommand>
+        public static ObservableCollection<twitchCommand> defaultCommands => new ObservableCollection<twitchCommand>
             {
                 flightCommand,
                 statusCommand,
