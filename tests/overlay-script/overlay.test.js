@@ -112,12 +112,15 @@ test('shows the landing with its rate when the plane touches down or on the test
     assert.strictEqual(page.doc.getElementById('landLandingRateTextBottom').textContent, '-95 fpm');
 });
 
-test('an instant page reloads only when the refresh key changes', async t => {
+test('an instant page keeps its overlay while a restarted studio has none open, and reloads when the key changes', async t => {
     const answers = {};
     const keyUrl = server + '/overlay/refreshkey';
     answers[server + '/'] = answer('');
     answers[keyUrl] = '3';
     const page = open(t, '', answers, 'data-is-instant="true" data-refresh-key=3');
+    await page.served(keyUrl);
+    assert.deepStrictEqual(page.errors, []);
+    answers[keyUrl] = '0';
     await page.served(keyUrl);
     assert.deepStrictEqual(page.errors, []);
     answers[keyUrl] = '4';

@@ -1221,7 +1221,7 @@ namespace Project_Live.ViewModels
                             DateTime calculatedEta = getEta(Settings.Default.UseSimETA ? currentDateTime : DateTime.UtcNow, ttgInt);
                             eta = showColon ? calculatedEta.ToString("HH:mm") + zuluSuffix : calculatedEta.ToString("HHmm") + zuluSuffix;
                             TimeSpan ts = TimeSpan.FromMinutes(ttgInt);
-                            ttg = showColon ? ts.ToString(@"hh\:mm") : ts.ToString(@"hh\mm");
+                            ttg = showColon ? ts.ToString(@"hh\:mm") : ts.ToString("hhmm");
                         }
                         else
                         {

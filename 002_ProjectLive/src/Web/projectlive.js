@@ -136,11 +136,12 @@
             landing.style.display = 'none';
         });
         poll('/', update, pollInterval);
-        // Instant pages reload when the studio serves another overlay.
+        // Instant pages reload when the studio serves another overlay. Its key is "0" until an
+        // overlay is opened after the studio starts, so the page keeps what it shows until then.
         var body = document.body;
         if (body.getAttribute('data-is-instant') === 'true') {
             poll('/overlay/refreshkey', function (key) {
-                if (key !== body.getAttribute('data-refresh-key')) {
+                if (key !== '0' && key !== body.getAttribute('data-refresh-key')) {
                     location.reload();
                 }
             }, 1000);
