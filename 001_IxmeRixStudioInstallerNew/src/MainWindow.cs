@@ -133,7 +133,8 @@ namespace IxmeRixStudioInstallerNew {
                 this.statusText = statusText;
             };
             client.DownloadFileCompleted += (o, e) => {
-                if (e.Cancelled) {
+                client.Dispose();
+                if (e.Cancelled || e.Error != null) {
                     statusText = "Download failed";
                     InstallButton.Visibility = Visibility.Hidden;
 
@@ -247,8 +248,10 @@ namespace IxmeRixStudioInstallerNew {
             sk.SetValue("DisplayIcon", icoPath, RegistryValueKind.String);
             sk.SetValue("DisplayVersion", appVersion, RegistryValueKind.String);
             sk.SetValue("InstallDate", DateTime.Now.ToString("yyyyMMdd"), RegistryValueKind.String);
-            sk.SetValue("InstallLocation", exePath, RegistryValueKind.String);
+            sk.SetValue("InstallLocation", installPath, RegistryValueKind.String);
             sk.SetValue("UninstallString", uninstallPath, RegistryValueKind.String);
+            sk.Close();
+            key.Close();
             tryCreateDirectory(installPath + @"\Preview");
             tryCreateDirectory(installPath + @"\Overlays");
         }

@@ -1,5 +1,7 @@
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
+using System.Timers;
 using System.Xml.Serialization;
 using Project_Live.Classes.Chatbot;
 using Project_Live.Properties;
@@ -70,6 +72,21 @@ namespace ProjectLive.Tests
             twitchTimer timer = new twitchTimer { isEnabled = false };
             timer.frequency = input;
             Assert.Equal(expected, timer.frequency);
+        }
+
+        [Fact]
+        public void ALoadedTimerWithADelayWaitsForItBeforeCountingDown()
+        {
+            // Saved in the order the config file holds: enabled before the delay.
+            twitchTimer timer = (twitchTimer)new XmlSerializer(typeof(twitchTimer)).Deserialize(new StringReader(
+                "<twitchTimer><isEnabled>true</isEnabled><frequency>12</frequency><delay>2</delay></twitchTimer>"));
+            Timer countdown = (Timer)typeof(twitchTimer).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
+            Timer delay = (Timer)typeof(twitchTimer).GetField("delayTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
+
+            Assert.False(countdown.Enabled);
+            Assert.True(delay.Enabled);
+            Assert.Equal(2 * 60 * 1000, delay.Interval);
+            timer.isEnabled = false;
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using FSUIPC;
 using Project_Live.Classes.SimDataGetters;
 using Project_Live.Models;
 using Project_Live.Properties;
@@ -119,6 +121,35 @@ namespace ProjectLive.Tests
             Assert.Equal(0, data.altitude);
             Assert.False(data.canGetFramerate);
             Assert.Null(data.aircraftType);
+        }
+
+        private static void setOffset<T>(FSUIPCDataGetter getter, string name, T value)
+        {
+            ((Offset<T>)typeof(FSUIPCDataGetter).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(getter)).Value = value;
+        }
+
+        [Fact]
+        public void FSUIPC_heading_corrected_for_wind_past_north_wraps_into_0_to_360()
+        {
+            var getter = new FSUIPCDataGetter();
+            // Heading 2 degrees at 100 kt, wind 20 kt from 90 degrees: the correction of about
+            // 11.5 degrees goes past north.
+            setOffset(getter, "headingOffset", (int)(2 / 360d * 65536 * 65536));
+            setOffset(getter, "iasOffset", 100 * 128);
+            setOffset(getter, "windSpdOffset", (short)20);
+            setOffset(getter, "windDirOffset", (short)16384);
+            // The stand-in never finds a simulator, so its connection is marked open here.
+            typeof(FSUIPCConnection).GetProperty("IsOpen").SetValue(null, true);
+            flightDataModel data;
+            try
+            {
+                data = getter.getFlightData();
+            }
+            finally
+            {
+                getter.closeConnection();
+            }
+            Assert.InRange(data.heading, 350, 351);
         }
     }
 }

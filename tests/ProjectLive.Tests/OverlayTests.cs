@@ -86,6 +86,16 @@ namespace ProjectLive.Tests
         }
 
         [Fact]
+        public void MarginIsWrittenInPixelsTopFirst()
+        {
+            if (!File.Exists(scriptPath))
+            {
+                File.WriteAllText(scriptPath, "");
+            }
+            Assert.Equal("margin: 20px 0 0 10px;" + Environment.NewLine, new overlayToHtml().generateStyle(PropertyType.Margin, "10,20"));
+        }
+
+        [Fact]
         public void NewTextElementShowsItsOwnTextWithoutFlightData()
         {
             elementModel text = new elementModel("t", ElemType.Text, 1280, 720);

@@ -123,6 +123,9 @@ namespace Project_Live.Classes
                         try
                         {
                             _httpListener.Prefixes.Add(Properties.Settings.Default.CustomServer + "/");
+                            // Started here too, so an address that cannot be listened on also
+                            // switches to localhost. Start again below does nothing.
+                            _httpListener.Start();
                         }
                         catch (Exception e)
                         {
@@ -204,11 +207,11 @@ namespace Project_Live.Classes
             while (true)
             {
 
-                int testLandingRateHelper = testLandingRate ? 1 : 0;
-                // Built before waiting for a request, so a reply carries the values as they stood
-                // when the previous request ended.
-                var totalString = flightData + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + customTextIds + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + customTextTexts + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + transformData + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + testLandingRateHelper;
                 var var = _httpListener.GetContext();
+                int testLandingRateHelper = testLandingRate ? 1 : 0;
+                // Built once the request has come, so a reply carries the values as they stand
+                // now.
+                var totalString = flightData + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + customTextIds + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + customTextTexts + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + transformData + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + testLandingRateHelper;
                 var response = var.Response;
                 response.Headers.Add("Access-Control-Allow-Origin", "*");
                 response.Headers.Add("Access-Control-Allow-Methods", "POST, GET");
@@ -270,17 +273,25 @@ namespace Project_Live.Classes
                     }
                     if (isInsideAssets && File.Exists(assetPath))
                     {
-                        using (var fileStream = File.OpenRead(assetPath))
+                        // A client that disconnects while the file is sent makes the copy or close
+                        // throw; as with the write below, this is ignored so the loop goes on.
+                        try
                         {
-                            response.ContentType = "application/octet-stream";
-                            response.ContentLength64 = new FileInfo(assetPath).Length;
-                            response.AddHeader("Content-Disposition", "Attachment; filename=\"" + Path.GetFileName(assetPath) + "\"");
-                            fileStream.CopyTo(response.OutputStream);
+                            using (var fileStream = File.OpenRead(assetPath))
+                            {
+                                response.ContentType = "application/octet-stream";
+                                response.ContentLength64 = new FileInfo(assetPath).Length;
+                                response.AddHeader("Content-Disposition", "Attachment; filename=\"" + Path.GetFileName(assetPath) + "\"");
+                                fileStream.CopyTo(response.OutputStream);
+                            }
+                            response.OutputStream.Close();
+                            response.Close();
                         }
-                        response.OutputStream.Close();
-                        response.Close();
-                        // The response is already closed, so the shared write and close below are
-                        // skipped.
+                        catch (Exception)
+                        {
+                        }
+                        // The response is answered, or its client is gone, so the shared write and
+                        // close below are skipped.
                         continue;
                     }
                     else

@@ -295,7 +295,8 @@ namespace Project_Live.ViewModels
             Settings.Default.Save();
             Settings settings = Settings.Default;
             updateTimer.Interval = settings.FlightDataInterval;
-            distance = Math.Round(distanceInt).ToString() + dtgSuffix;
+            // As in setFlight, the same airport at both ends shows the not-connected text.
+            distance = depSameAsArrival ? notConnected : (Math.Round(distanceInt).ToString() + dtgSuffix);
         }
         public flightDataModel data { get; set; }
 
@@ -761,14 +762,21 @@ namespace Project_Live.ViewModels
             {
                 WebClient wc = new WebClient();
                 // Before the halfway point the departure report is fetched, and from halfway on
-                // the arrival report. Without a flight set the text stays "METAR NOT AVAILABLE".
-                if (flightPercentDouble < 0.5)
+                // the arrival report. Without a flight set, or when the request fails, the text
+                // stays "METAR NOT AVAILABLE".
+                try
                 {
-                    metarData = await wc.DownloadStringTaskAsync(new Uri("http://metar.vatsim.net/metar.php?id=" + dep));
+                    if (flightPercentDouble < 0.5)
+                    {
+                        metarData = await wc.DownloadStringTaskAsync(new Uri("http://metar.vatsim.net/metar.php?id=" + dep));
+                    }
+                    else
+                    {
+                        metarData = await wc.DownloadStringTaskAsync(new Uri("http://metar.vatsim.net/metar.php?id=" + arr));
+                    }
                 }
-                else
+                catch (WebException)
                 {
-                    metarData = await wc.DownloadStringTaskAsync(new Uri("http://metar.vatsim.net/metar.php?id=" + arr));
                 }
             }
             metar = metarData;
@@ -885,6 +893,9 @@ namespace Project_Live.ViewModels
             // is ignored.
             if (wc.IsBusy)
             { return; }
+            // A fresh client, so the handlers added below are the only ones on it.
+            wc.Dispose();
+            wc = new WebClient();
             try
             {
                 wc.DownloadStringAsync(new Uri(dataUrl));
@@ -895,6 +906,12 @@ namespace Project_Live.ViewModels
                 };
                 wc.DownloadStringCompleted += delegate (object o, DownloadStringCompletedEventArgs e)
                 {
+                    // A failed or cancelled download has no Result and leaves the file as it was.
+                    if (e.Error != null || e.Cancelled)
+                    {
+                        dataPercentText = "Database update failed";
+                        return;
+                    }
                     // The download replaces the whole local file and rebuilds the dictionary.
                     // Validity flags already set stay as they are until the next edit of preDep or
                     // preArr.
@@ -1156,10 +1173,11 @@ namespace Project_Live.ViewModels
             if (aircraftType.Contains("E175"))
             { aircraftType = "E175"; }
             // The digit tests also see the current value, so "CRJ-900" matches only "9" and
-            // becomes "CRJ8". After that, no later digit test matches "CRJ8".
+            // becomes "CRJ8". After that, no later digit test matches "CRJ8". "CRJ-1000" skips
+            // the "1" test, which would leave "CRJ1" for the "10" test.
             if (aircraftType.Contains("CRJ"))
             {
-                if (aircraftType.Contains("1"))
+                if (aircraftType.Contains("1") && !aircraftType.Contains("1000"))
                 { aircraftType = "CRJ1"; }
                 if (aircraftType.Contains("2"))
                 { aircraftType = "CRJ2"; }
@@ -1410,31 +1428,38 @@ namespace Project_Live.ViewModels
             // The first line is the column header and is read only to skip it.
             var firstline = sr.ReadLine();
             string line;
-            while ((line = sr.ReadLine()) != null)
+            // A row that throws still closes the file.
+            try
             {
-                // Splits only on commas outside double quotes: the lookahead accepts a comma only
-                // when an even number of quote characters follows it, so a quoted value such as
-                // "Lake, Hill" stays one column. Column 1 becomes the key, 3 the name, and 4 and 5
-                // the coordinates, so every data row needs at least six columns or the indexing
-                // throws.
-                List<string> list = Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))").ToList();
-                string icaoStr = list[1].Replace("\"", "").ToUpper();
-                string latStr = list[4].Replace("\"", "");
-                string longStr = list[5].Replace("\"", "");
-                // Turns the name's characters into code page 1252 bytes and decodes those as
-                // UTF-8. Plain ASCII names come through unchanged.
-                string airportName = Encoding.UTF8.GetString(Encoding.GetEncoding(1252).GetBytes(list[3].Replace("\"", "")));
-                // A fixed "." separator keeps coordinate parsing independent of the user's
-                // regional settings. A value that is not a number throws out of buildDict.
-                var numFormatInfo = new NumberFormatInfo() { NumberDecimalSeparator = "." };
-                double lat = Convert.ToDouble(latStr, numFormatInfo);
-                double lon = Convert.ToDouble(longStr, numFormatInfo);
-                airport newApt = new airport(lat, lon, airportName);
-                // A repeated identifier does not throw. The row read last replaces earlier ones.
-                if (airports.ContainsKey(icaoStr)) { airports[icaoStr] = newApt; }
-                else { airports.Add(icaoStr, newApt); }
+                while ((line = sr.ReadLine()) != null)
+                {
+                    // Splits only on commas outside double quotes: the lookahead accepts a comma only
+                    // when an even number of quote characters follows it, so a quoted value such as
+                    // "Lake, Hill" stays one column. Column 1 becomes the key, 3 the name, and 4 and 5
+                    // the coordinates, so every data row needs at least six columns or the indexing
+                    // throws.
+                    List<string> list = Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))").ToList();
+                    string icaoStr = list[1].Replace("\"", "").ToUpper();
+                    string latStr = list[4].Replace("\"", "");
+                    string longStr = list[5].Replace("\"", "");
+                    // Turns the name's characters into code page 1252 bytes and decodes those as
+                    // UTF-8. Plain ASCII names come through unchanged.
+                    string airportName = Encoding.UTF8.GetString(Encoding.GetEncoding(1252).GetBytes(list[3].Replace("\"", "")));
+                    // A fixed "." separator keeps coordinate parsing independent of the user's
+                    // regional settings. A value that is not a number throws out of buildDict.
+                    var numFormatInfo = new NumberFormatInfo() { NumberDecimalSeparator = "." };
+                    double lat = Convert.ToDouble(latStr, numFormatInfo);
+                    double lon = Convert.ToDouble(longStr, numFormatInfo);
+                    airport newApt = new airport(lat, lon, airportName);
+                    // A repeated identifier does not throw. The row read last replaces earlier ones.
+                    if (airports.ContainsKey(icaoStr)) { airports[icaoStr] = newApt; }
+                    else { airports.Add(icaoStr, newApt); }
+                }
             }
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
         }
 
         public airport getIcao(string icaoStr)

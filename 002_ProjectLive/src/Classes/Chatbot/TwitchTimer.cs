@@ -49,7 +49,13 @@ namespace Project_Live.Classes.Chatbot {
 		}
 		public double delay {
 			get {return _delay; }
-			set {_delay = value;OnPropertyChanged(nameof(delay)); }
+			set {
+				_delay = value;
+				// An enabled timer counts down again so the new delay applies; a loaded timer is
+				// enabled before its delay is read.
+				if (_isEnabled) { initiateTimer(); }
+				OnPropertyChanged(nameof(delay));
+			}
 		}
 		public string response {
 			get { return _response; }
@@ -80,17 +86,18 @@ namespace Project_Live.Classes.Chatbot {
 			if (delay != 0) {
 				// delay is in minutes. When it is set, the main timer waits until the delay timer
 				// elapses once.
+				timer.Stop();
 				delayTimer.Interval = delay * 60 * 1000;
 				delayTimer.Start();
 			} else {
 				timer.Start();
 			}
-			delayTimer.Elapsed += (o, e) => { //On Delay Timer Tick
-				delayTimer.Stop();
-				timer.Start();
-			};
 			if (!handlerAdded) {//Prevent the timer from firing an TimerFired event for every event handler added to it
 				handlerAdded = true;
+				delayTimer.Elapsed += (o, e) => { //On Delay Timer Tick
+					delayTimer.Stop();
+					timer.Start();
+				};
 				timer.Elapsed += (o, e) => {//On Timer Tick
 					TimerFired?.Invoke(this, new EventArgs());//Begin Timer Fired Event
 				};

@@ -107,7 +107,8 @@ namespace Project_Live.Classes.Chatbot
         void LoadComplete(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
             mshtml.HTMLDocument doc = (mshtml.HTMLDocument)Browser.Document;
-            response = doc.body.innerText;
+            // An empty body gives null, which GetResponse would wait on forever.
+            response = doc.body.innerText ?? "";
             // The event is raised before the window closes or hides, so handlers get the text
             // while the browser still exists.
             DownloadCompleted?.Invoke(this, new DownloadCompletedEventArgs(response));

@@ -402,7 +402,7 @@ namespace Project_Live.Classes.Chatbot
             string notificationMessage = config.notificationSub;
             notificationMessage = notificationMessage.Replace("$(username)", username);
             notificationMessage = notificationMessage.Replace("$(subtier)", tier.ToString());
-            notificationMessage = notificationMessage.Replace("$(submessage)", message);
+            notificationMessage = notificationMessage.Replace("$(submessage)", viewerText(message));
             notificationMessage = populateMessageArgs(notificationMessage);
             sendChat(notificationMessage);
         }
@@ -415,7 +415,7 @@ namespace Project_Live.Classes.Chatbot
             notificationMessage = notificationMessage.Replace("$(username)", username);
             notificationMessage = notificationMessage.Replace("$(subtier)", tier.ToString());
             notificationMessage = notificationMessage.Replace("$(submonths)", months.ToString());
-            notificationMessage = notificationMessage.Replace("$(submessage)", message);
+            notificationMessage = notificationMessage.Replace("$(submessage)", viewerText(message));
             notificationMessage = populateMessageArgs(notificationMessage);
             sendChat(notificationMessage);
         }
@@ -479,7 +479,8 @@ namespace Project_Live.Classes.Chatbot
 
             string constructedURL = $"https://youtube.com/get_video_info?video_id={videoId}&el=embedded&eurl={url}&hl=en";
 
-            var info = HttpUtility.ParseQueryString(await client.DownloadStringTaskAsync(constructedURL));
+            // A client of its own: one WebClient runs one request at a time, and requests overlap.
+            var info = HttpUtility.ParseQueryString(await new WebClient().DownloadStringTaskAsync(constructedURL));
 
             var player_response = info.Get("player_response");
 
@@ -548,8 +549,13 @@ namespace Project_Live.Classes.Chatbot
 
 
             bool isUrl = true;
+            Uri songUri;
 
-            if (searchTerm.Contains(@"youtube.com/watch?v=") || searchTerm.Contains("youtu.be/"))
+            // Only a link to YouTube itself is requested; any other text is searched for.
+            if ((searchTerm.Contains(@"youtube.com/watch?v=") || searchTerm.Contains("youtu.be/"))
+                && Uri.TryCreate(searchTerm, UriKind.Absolute, out songUri)
+                && (songUri.Scheme == Uri.UriSchemeHttps || songUri.Scheme == Uri.UriSchemeHttp)
+                && (songUri.Host == "youtu.be" || songUri.Host == "youtube.com" || songUri.Host.EndsWith(".youtube.com")))
             {
                 try
                 {
@@ -557,6 +563,7 @@ namespace Project_Live.Classes.Chatbot
                     theRequest.Method = "HEAD";
                     theRequest.Proxy = null;
                     WebResponse response = theRequest.GetResponse();
+                    response.Dispose();
                 }
                 catch (Exception)
                 {
@@ -573,7 +580,15 @@ namespace Project_Live.Classes.Chatbot
             {
                 using (WebClient client = new WebClient())
                 {
-                    id = client.DownloadString("https://decapi.me/youtube/videoid?search=" + searchTerm);
+                    try
+                    {
+                        id = client.DownloadString("https://decapi.me/youtube/videoid?search=" + Uri.EscapeDataString(searchTerm));
+                    }
+                    catch (WebException)
+                    {
+                        // The search could not be made, so nothing is added.
+                        return;
+                    }
                 }
             }
             else
@@ -583,12 +598,13 @@ namespace Project_Live.Classes.Chatbot
                 if (searchTerm.Contains(search1))
                 {
                     int startPos = searchTerm.IndexOf(search1) + search1.Length;
-                    id = searchTerm.Substring(startPos);
+                    // The id ends where further parameters such as a timestamp begin.
+                    id = searchTerm.Substring(startPos).Split('&', '?', '#')[0];
                 }
                 else
                 {
                     int startPos = searchTerm.IndexOf(search2) + search2.Length;
-                    id = searchTerm.Substring(startPos);
+                    id = searchTerm.Substring(startPos).Split('&', '?', '#')[0];
                 }
             }
             // check for same song in playlist
@@ -598,7 +614,16 @@ namespace Project_Live.Classes.Chatbot
                 return;
             }
 
-            var song = await GetSongRequestAsync(id, username);
+            songRequest song;
+            try
+            {
+                song = await GetSongRequestAsync(id, username);
+            }
+            catch (Exception)
+            {
+                // A video whose details cannot be read is not added.
+                return;
+            }
             if (!song.category.ToLower().Equals("music") && config.limitToMusicCategory)
             {
                 sendChat("@" + username + " Invalid Request! (The requested video is not in the music category)");
@@ -1016,6 +1041,16 @@ namespace Project_Live.Classes.Chatbot
             string pass = (string)param;
             if (String.IsNullOrEmpty(pass))
             {
+                if (entropy != defaultEntropy)
+                {
+                    // Credentials saved under an earlier password are saved again without it, as
+                    // the next start reads them with the default.
+                    twitchResponse botCreds = botCredentials;
+                    twitchResponse channelCreds = channelCredentials;
+                    entropy = defaultEntropy;
+                    encrypt(botCreds, AccountType.Bot);
+                    encrypt(channelCreds, AccountType.Channel);
+                }
                 config.isPasswordEnabled = false;
                 config.isAuthenticated = true;
                 DecryptSuccessful?.Invoke(this, new EventArgs());
@@ -1249,6 +1284,8 @@ namespace Project_Live.Classes.Chatbot
                     loginStreamer();
                 }
             }
+            // A connection error stops this login only; the next login or reconnect tries again.
+            connectionKilled = false;
         }
 
         void dispose(IDisposable obj)
@@ -1320,6 +1357,8 @@ namespace Project_Live.Classes.Chatbot
                 reader = new StreamReader(stream);
                 dispose(writer);
                 writer = new StreamWriter(stream);
+                // A retry must not add a second reader of the same stream.
+                timer.Elapsed -= ReadStream;
                 timer.Elapsed += ReadStream;
                 Console.WriteLine("bot:");
                 Console.WriteLine(botCredsEnc);
@@ -1389,6 +1428,7 @@ namespace Project_Live.Classes.Chatbot
                 readerStreamer = new StreamReader(streamStreamer);
                 dispose(writerStreamer);
                 writerStreamer = new StreamWriter(streamStreamer);
+                timer.Elapsed -= ReadStreamStreamer;
                 timer.Elapsed += ReadStreamStreamer;
                 writerStreamer.WriteLine("PASS oauth:" + Encoding.ASCII.GetString(channelCredentials.accessToken) + Environment.NewLine +
                                               "NICK " + config.streamerName.ToLower());
@@ -1919,11 +1959,14 @@ namespace Project_Live.Classes.Chatbot
             string[] tagInfo = temp[0].Split(';');
             string uid = "";
             int accessLevel = 0;
+            bool isVip = false;
             foreach (string part in tagInfo)
             {
                 if (part.Contains("badges"))
                 {
                     string badges = part.ToLower();
+                    // A VIP who also subscribes or moderates still counts as a VIP.
+                    isVip = badges.Contains("vip");
                     if (badges.Contains("broadcaster"))
                         accessLevel = 6;
                     else if (badges.Contains("moderator"))
@@ -2113,7 +2156,7 @@ namespace Project_Live.Classes.Chatbot
                     accessLevel = 1;
                 }
             }
-            if (commandToExecute.isVipOnly && (accessLevel != 3 && accessLevel != 6))
+            if (commandToExecute.isVipOnly && (!isVip && accessLevel != 6))
             {
                 return;
             }
@@ -2191,6 +2234,15 @@ namespace Project_Live.Classes.Chatbot
             return finalResponse;
         }
 
+        /// <summary>
+        /// Text a viewer wrote, with every "$(" broken up, so that it cannot form a placeholder
+        /// such as $(urlfetch ...) once it is in a message.
+        /// </summary>
+        private static string viewerText(string text)
+        {
+            return text.Replace("$(", "$ (");
+        }
+
         private string populateMessageArgs(string message, string response, string username, string activationText)
         {
             string[] arr;
@@ -2209,7 +2261,7 @@ namespace Project_Live.Classes.Chatbot
                 string tag = "$(" + i.ToString() + ")";
                 if (i < arr.Length)
                 {
-                    finalResponse = finalResponse.Replace(tag, arr[i]);
+                    finalResponse = finalResponse.Replace(tag, viewerText(arr[i]));
                 }
                 else
                 {

@@ -203,8 +203,8 @@ namespace Project_Live.Classes.Custom_Controls
 
                 ProgressBarGrid.Width = 250;
 
-                //an error occured and it didn't finished downloading, show cross
-                if (percentageDouble != 1)
+                //an error occured or the download was cancelled, show cross
+                if (e.Error != null || e.Cancelled)
                 {
                     //animate to show the cross icon, and hide tick
                     BeginStoryboard((Storyboard)Resources["UpdateFailed"]);

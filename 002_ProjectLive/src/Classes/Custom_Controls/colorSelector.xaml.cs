@@ -402,7 +402,8 @@ namespace Project_Live.Classes.Custom_Controls
                 maxValue = 255;
                 int avDiff = ((diff12 + diff23)/2);
                
-                sMaxValue = (byte) (sMaxValue - avDiff);
+                // A dark color can drop below 0, which stops at 0 instead of wrapping round.
+                sMaxValue = (byte) Math.Max(sMaxValue - avDiff, 0);
 
                 byte newR = 0;
                 byte newG = 0;
@@ -455,7 +456,8 @@ namespace Project_Live.Classes.Custom_Controls
 
             string s = HexSelector.Text.Replace("#", "");
 
-            if (s.Length == 6 && !Regex.IsMatch(s, "[g-zG-Z]"))
+            // Only six hex digits are converted; anything else would make Convert.ToByte throw.
+            if (s.Length == 6 && !Regex.IsMatch(s, "[^0-9a-fA-F]"))
             {
 
                 string rHex = s.Substring(0, 2);
@@ -540,7 +542,8 @@ namespace Project_Live.Classes.Custom_Controls
         private void OnPaste(object sender, DataObjectPastingEventArgs e)
         {
 
-            String isText = (string)e.DataObject.GetData(typeof(string));
+            // Content that holds no text reads as empty and is refused below.
+            String isText = (string)e.DataObject.GetData(typeof(string)) ?? "";
             string s = isText.Replace("#", "");
             try
             {

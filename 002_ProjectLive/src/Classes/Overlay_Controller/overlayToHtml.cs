@@ -50,8 +50,8 @@ namespace Project_Live.Classes.Overlay_Controller
 
         private readonly string globalStyles = "";
         /// <summary>
-        /// These persist across calls, so an outline value set by an earlier element still counts
-        /// for later ones until replaced.
+        /// The outline values of the element being styled; generateStylesAttr clears them for each
+        /// element.
         /// </summary>
         string outlineThickness = "";
         string outlineColor = "";
@@ -170,11 +170,11 @@ namespace Project_Live.Classes.Overlay_Controller
                             {
                                 File.Copy(originalPath, savePath + "\\" + i + fileName, true);
                             }
-                            htmlElement = _media + " class=\"projectLiveMedia DONOTCHANGETHIS\" id=\"" + elementName + "\" " + styles.Attributes + " src=\"Assets\\" + i + fileName + "\" />";
+                            htmlElement = _media + " class=\"projectLiveMedia DONOTCHANGETHIS\" id=\"" + elementName + "\" " + styles.Attributes + " src=\"Assets\\" + i + fileName + "\">" + _mediaClose;
                         }
                         else
                         {
-                            htmlElement = _media + " class=\"projectLiveMedia DONOTCHANGETHIS\" id=\"" + elementName + "\" " + styles.Attributes + " src=\"" + item.GetPropertyString(PropertyType.Path) + "\" />";
+                            htmlElement = _media + " class=\"projectLiveMedia DONOTCHANGETHIS\" id=\"" + elementName + "\" " + styles.Attributes + " src=\"" + item.GetPropertyString(PropertyType.Path) + "\">" + _mediaClose;
                         }
                         break;
                     case ElemType.BrowserSource:
@@ -271,6 +271,8 @@ namespace Project_Live.Classes.Overlay_Controller
             var list = element.properties;
             String stylesTemp = "";
             String attributesTemp = "";
+            outlineThickness = "";
+            outlineColor = "";
             foreach (var item in list)
             {
                 var _isSetStyle = "";
@@ -336,7 +338,7 @@ namespace Project_Live.Classes.Overlay_Controller
                     var marginX = tempMargChelper.getPosX(s);
                     var marginY = tempMargChelper.getPosY(s);
                     // Y comes first because CSS margin shorthand is top, right, bottom, left.
-                    isSet = "margin: " + marginY + " 0 0 " + marginX;
+                    isSet = "margin: " + marginY + "px 0 0 " + marginX + "px";
                     break;
 
                 case PropertyType.Alignment:
@@ -453,11 +455,11 @@ namespace Project_Live.Classes.Overlay_Controller
                 case PropertyType.IsFixedPosition:
                     if (s == "true")
                     {
-                        isSet = "position: absolute";
+                        isSet = "style=\"position: absolute\"";
                     }
                     else
                     {
-                        isSet = "position: relative";
+                        isSet = "style=\"position: relative\"";
                     }
                     break;
                 case PropertyType.Loop:

@@ -135,7 +135,7 @@ namespace Project_Live.Classes.SimDataGetters
             gndSpeed = Convert.ToInt16(gndSpeed / 33714.6311111111);
 
             // Air Speed
-            airSpeed = iasOffset.Value / 128;
+            airSpeed = iasOffset.Value / 128d;
 
             // Altitude
             altitude = altitudeOffset.Value;
@@ -174,7 +174,8 @@ namespace Project_Live.Classes.SimDataGetters
             }
 
             // Wind correction runs only in flight with nonzero wind speed, direction and airspeed.
-            // Asin yields NaN when the wind term exceeds airspeed.
+            // Asin yields NaN when the wind term exceeds airspeed, and the heading is then left
+            // uncorrected.
             if ((windSpeedKts != 0) && (windDirDeg != 0) && (airSpeed != 0) && (onGround != 1))
             {
                 // Get wind angle difference and convert that angle from deg to radian.
@@ -185,11 +186,15 @@ namespace Project_Live.Classes.SimDataGetters
                 double headingDiffRad = Math.Asin((windSpeedKts * Math.Sin(windAngleDiffRad)) / Convert.ToDouble(airSpeed));
 
                 // Convert the headingDiff from rad to deg.
-                double headingDiffDeg = headingDiffRad * 180 / Math.PI;
+                double headingDiffDeg = double.IsNaN(headingDiffRad) ? 0 : headingDiffRad * 180 / Math.PI;
                 heading = heading - headingDiffDeg;
                 if (heading > 360)
                 {
                     heading = heading - 360;
+                }
+                if (heading < 0)
+                {
+                    heading = heading + 360;
                 }
             }
 

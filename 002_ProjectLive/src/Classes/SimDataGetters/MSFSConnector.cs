@@ -42,8 +42,15 @@ namespace Project_Live.Classes.SimDataGetters
         private const int WM_USER_SIMCONNECT = 0x0402;
 
         private SimConnect simconnect;
-        private bool isConnected;
+        /// <summary>
+        /// Set by the open event on the UI thread and read by the timers' pool threads.
+        /// </summary>
+        private volatile bool isConnected;
         private bool registered;
+        /// <summary>
+        /// Held by the connect tick that is connecting, so ticks do not overlap.
+        /// </summary>
+        private readonly object connectLock = new object();
 
         /// <summary>
         /// System.Timers events run on pool threads, so these handlers run off the UI thread.
@@ -200,8 +207,20 @@ namespace Project_Live.Classes.SimDataGetters
 
         private void connectTick(object sender, ElapsedEventArgs e)
         {
-            // Short-circuit keeps connectSim from running while connected.
-            isConnected = isConnected || connectSim();
+            // Only the open event marks the connection open, and a tick that finds another still
+            // connecting leaves it to that one.
+            if (isConnected || !System.Threading.Monitor.TryEnter(connectLock))
+            {
+                return;
+            }
+            try
+            {
+                connectSim();
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(connectLock);
+            }
         }
 
         private bool connectSim()
@@ -214,6 +233,11 @@ namespace Project_Live.Classes.SimDataGetters
             {
                 IntPtr? handle = getHandleAndRegisterInterop();
                 if (!handle.HasValue)
+                {
+                    return false;
+                }
+                // A connection still waiting for its open event is kept, not replaced.
+                if (simconnect != null)
                 {
                     return false;
                 }
@@ -259,11 +283,15 @@ namespace Project_Live.Classes.SimDataGetters
                 {
                     simconnect.UnsubscribeFromSystemEvent(EVENT.FRAME);
                     simconnect.UnsubscribeFromSystemEvent(EVENT.AIRCRAFTLOADED);
-                    simconnect.Dispose();
-                    simconnect = null;
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    // A broken connection cannot unsubscribe, and is released all the same.
+                    simconnect.Dispose();
+                    simconnect = null;
                 }
             }
             foreach (SimvarRequest oSimvarRequest in lSimvarRequests)
