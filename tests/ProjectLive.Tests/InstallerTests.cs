@@ -28,14 +28,14 @@ namespace ProjectLive.Tests
             foreach (string name in new[] { "studiolicense.rtf", "airportsExtra.csv", "IxmeRixStudioUninstaller.exe", "User_Manual.pdf" })
             {
                 object value = read(Path.GetFileNameWithoutExtension(name));
-                string file = repoFile("001_IxmeRixStudioInstallerNew/src/Resources/" + name);
+                string file = repoFile("IxmeRixStudioInstallerNew/src/Resources/" + name);
                 Assert.Equal(value is string ? (object)File.ReadAllText(file) : File.ReadAllBytes(file), value);
             }
-            Assert.Equal(File.ReadAllText(repoFile("002_ProjectLive/src/Web/projectlive.js")), read("projectlive"));
-            Assert.Equal(File.ReadAllText(repoFile("002_ProjectLive/src/Web/Songrequest/index.html")), read("index"));
-            Assert.Equal(File.ReadAllBytes(repoFile("001_IxmeRixStudioInstallerNew/obj/studio/ixmerixstudio.exe")), read("Project_Live"));
-            Assert.Equal(new Bitmap(repoFile("001_IxmeRixStudioInstallerNew/src/Resources/landing.png")).Size, ((Bitmap)read("landing")).Size);
-            Assert.Equal(new Icon(repoFile("001_IxmeRixStudioInstallerNew/src/Resources/projectliveicon.ico")).Size, ((Icon)read("projectliveicon")).Size);
+            Assert.Equal(File.ReadAllText(repoFile("ProjectLive/src/Web/projectlive.js")), read("projectlive"));
+            Assert.Equal(File.ReadAllText(repoFile("ProjectLive/src/Web/Songrequest/index.html")), read("index"));
+            Assert.Equal(File.ReadAllBytes(repoFile("IxmeRixStudioInstallerNew/obj/studio/ixmerixstudio.exe")), read("Project_Live"));
+            Assert.Equal(new Bitmap(repoFile("IxmeRixStudioInstallerNew/src/Resources/landing.png")).Size, ((Bitmap)read("landing")).Size);
+            Assert.Equal(new Icon(repoFile("IxmeRixStudioInstallerNew/src/Resources/projectliveicon.ico")).Size, ((Icon)read("projectliveicon")).Size);
         }
     }
 }

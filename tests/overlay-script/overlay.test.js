@@ -6,7 +6,7 @@ const fs = require('node:fs');
 const path = require('node:path');
 const { JSDOM, VirtualConsole } = require('jsdom');
 
-const script = fs.readFileSync(path.join(__dirname, '../../002_ProjectLive/src/Web/projectlive.js'), 'utf8');
+const script = fs.readFileSync(path.join(__dirname, '../../ProjectLive/src/Web/projectlive.js'), 'utf8');
 const server = 'http://localhost:8081';
 // Field names of flightDataViewModel.sendDataToLocalHost, in its order.
 const fields = ['altitude', 'heading', 'groundSpeed', 'airSpeed', 'vSpeed', 'planeLat', 'planeLong', 'dep', 'arr',
