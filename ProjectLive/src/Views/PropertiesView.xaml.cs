@@ -204,11 +204,11 @@ namespace Project_Live.Views
 					gridText.Children.Add(textTextBox);
 					Grid.SetColumn(textTextBox, 1);
 					// The Text, Text Path and Data rows all follow currentIsLocalText. This row
-					// uses visiblilityConverter and the other two use visiblilityConverterOpp, so
+					// uses visibilityConverter and the other two use visibilityConverterOpp, so
 					// keep all three bindings on the same flag.
 					gridText.SetBinding(VisibilityProperty, new Binding("currentIsLocalText")
 					{
-						Converter = new visiblilityConverter()
+						Converter = new visibilityConverter()
 					});
 					PropertyStackPanel.Children.Add(gridText);
 					break;
@@ -304,7 +304,7 @@ namespace Project_Live.Views
 					// on that row.
 					gridTextPath.SetBinding(VisibilityProperty, new Binding("currentIsLocalText")
 					{
-						Converter = new visiblilityConverterOpp()
+						Converter = new visibilityConverterOpp()
 					});
 
 					PropertyStackPanel.Children.Add(gridTextPath);
@@ -501,7 +501,7 @@ namespace Project_Live.Views
 
 					gridFlightType.SetBinding(VisibilityProperty, new Binding("currentIsLocalText")
 					{
-						Converter = new visiblilityConverterOpp()
+						Converter = new visibilityConverterOpp()
 					});
 					PropertyStackPanel.Children.Add(gridFlightType);
 					break;

@@ -6,15 +6,15 @@ namespace Project_Live.Classes.Custom_Controls
     /// <summary>
     /// Shows a row while the bound flag is true and collapses it while it is false.
     /// </summary>
-    public class visiblilityConverter : visibilityValueConverter
+    public class visibilityConverter : visibilityValueConverter
     {
     }
 
     /// <summary>
-    /// The reverse of visiblilityConverter: shows a row while the bound flag is false, as
+    /// The reverse of visibilityConverter: shows a row while the bound flag is false, as
     /// visibilityValueConverter does with a parameter other than "0".
     /// </summary>
-    public class visiblilityConverterOpp : visibilityValueConverter, IValueConverter
+    public class visibilityConverterOpp : visibilityValueConverter, IValueConverter
     {
         public new object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
