@@ -282,14 +282,14 @@ namespace IxmeRixStudioInstallerNew {
                 this.ShowInTaskbar = true;
             }
         }
-        public string libraryName {
+        public string libSignaturePath {
             get { return installPath + @"\libsignature.txt"; }
         }
         public void instantInstall() {
             // First check if libraries are installed..
             int installedLibVersion = 1;
-            if (File.Exists(libraryName)) {
-                installedLibVersion = Convert.ToInt32(File.ReadAllText(libraryName));
+            if (File.Exists(libSignaturePath)) {
+                installedLibVersion = Convert.ToInt32(File.ReadAllText(libSignaturePath));
             }
 
             if ((requiredLibVersion != installedLibVersion)) {
