@@ -115,7 +115,7 @@ namespace IxmeRixStudioInstallerNew {
                Directory.Delete(tempFolder, true);
             }
 
-            tryCreateDirectory(@"C:\TORVOLIA Software\Installer Temporary Files\ProjectLiveLibs");
+            tryCreateDirectory(tempFolder);
             WebClient client = new WebClient();
             client.DownloadFileAsync(new Uri(downloadUri), downloadPath);
             client.DownloadProgressChanged += (o, e) => {
