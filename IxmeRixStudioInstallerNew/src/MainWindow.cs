@@ -127,7 +127,7 @@ namespace IxmeRixStudioInstallerNew {
                     percentage = (Math.Round((double)bytesIn/(double)totalBytes*100)).ToString() + "%";
                     statusText = ((Math.Round(bytesIn/1000.0, 1)).ToString() + "MB of " + (Math.Round(totalBytes / 1000.0, 1)).ToString() + "MB of libraries downloaded (" +  percentage + ")");
                 } else {
-                    percentage = (Math.Round((double)bytesIn / (double)givenDownloadSize * 100)).ToString() + "%";
+                    percentage = (Math.Round((double)bytesIn / givenDownloadSize * 100)).ToString() + "%";
                     statusText = ((Math.Round(bytesIn / 1000.0, 1)).ToString() + "MB of " + (Math.Round(givenDownloadSize / 1000.0, 1)).ToString() + "MB of libraries downloaded (" + percentage + ")");
                 }
                 this.statusText = statusText;
