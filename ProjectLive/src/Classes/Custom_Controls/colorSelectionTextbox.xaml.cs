@@ -166,8 +166,8 @@ namespace Project_Live.Classes.Custom_Controls
         private void OnPaste(object sender, DataObjectPastingEventArgs e)
         {
            
-            String isText = (string)e.DataObject.GetData(typeof(string));
-            string s = isText.Replace("#", "");
+            String pastedText = (string)e.DataObject.GetData(typeof(string));
+            string s = pastedText.Replace("#", "");
             try
             {
                 if (!Regex.IsMatch(s, "[a-fA-F0-9]"))
@@ -182,7 +182,7 @@ namespace Project_Live.Classes.Custom_Controls
               
             }
 
-            if (isText.Contains("#"))
+            if (pastedText.Contains("#"))
             {
                 e.CancelCommand();
                 

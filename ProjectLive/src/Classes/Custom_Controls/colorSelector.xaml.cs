@@ -543,8 +543,8 @@ namespace Project_Live.Classes.Custom_Controls
         {
 
             // Content that holds no text reads as empty and is refused below.
-            String isText = (string)e.DataObject.GetData(typeof(string)) ?? "";
-            string s = isText.Replace("#", "");
+            String pastedText = (string)e.DataObject.GetData(typeof(string)) ?? "";
+            string s = pastedText.Replace("#", "");
             try
             {
                 if (!Regex.IsMatch(s, "[a-fA-F0-9]"))
@@ -559,7 +559,7 @@ namespace Project_Live.Classes.Custom_Controls
 
             }
 
-            if (isText.Contains("#"))
+            if (pastedText.Contains("#"))
             {
                 e.CancelCommand();
 
