@@ -27,8 +27,8 @@ namespace Project_Live.Classes.Custom_Controls
         {
             if (value == null) { return null; }
 
-            var color = (SolidColorBrush)value;
-            return color.Color;
+            var brush = (SolidColorBrush)value;
+            return brush.Color;
         }
     }
 }
