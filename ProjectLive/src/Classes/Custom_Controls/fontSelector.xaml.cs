@@ -79,7 +79,7 @@ namespace Project_Live.Classes.Custom_Controls
             // four tokens, because the indexing below sits outside the try.
             List<string> elements = Regex.Matches(css, @"['].+?[']|[^ ]+").Cast<Match>().Select(m => m.Value).ToList();
             string family = elements[2].Replace("'", "");
-            string size = elements[1];
+            string weight = elements[1];
             string style = elements[0];
             string stretch = elements[3];
 
@@ -89,7 +89,7 @@ namespace Project_Live.Classes.Custom_Controls
             {
                 FontFamily fontFamTest = new FontFamily(family);
                 FontStyle fontSTest = (FontStyle)new FontStyleConverter().ConvertFromString(style);
-                FontWeight fontWTest = (FontWeight)new FontWeightConverter().ConvertFromString(size);
+                FontWeight fontWTest = (FontWeight)new FontWeightConverter().ConvertFromString(weight);
                 FontStretch fontStretchTest = (FontStretch)new FontStretchConverter().ConvertFromString(stretch);
                 Typeface fontTypeFaceTest = new Typeface(fontFamTest, fontSTest, fontWTest, fontStretchTest);
 
@@ -127,7 +127,7 @@ namespace Project_Live.Classes.Custom_Controls
                 FontListBox.ItemTemplate = (DataTemplate)FontListBox.FindResource("FontFamilyDataTemplateWithFont");
             }
             // Runs synchronously, so the full list exists before anything below uses it.
-            var fonts = getFontsAsync();
+            var fonts = getFonts();
             fontFamilies = fonts;
             // Both properties share one list instance. Filter never mutates it and only assigns
             // new lists to fontFamilies, so permFontFamilies stays the unfiltered source.
@@ -163,7 +163,7 @@ namespace Project_Live.Classes.Custom_Controls
         /// gets all available fonts
         /// </summary>
         /// <returns>list of font families</returns>
-        private List<fontFamilyItem> getFontsAsync()
+        private List<fontFamilyItem> getFonts()
         {
             
             var fonts = new List<fontFamilyItem>();
@@ -187,7 +187,7 @@ namespace Project_Live.Classes.Custom_Controls
         /// sets fonts to codebehind
         /// </summary>
         /// <param name="fonts"></param>
-        private void setFontsAsync(List<fontFamilyItem> fonts)
+        private void setFonts(List<fontFamilyItem> fonts)
         {
             fontFamilies = fonts;
             permFontFamilies = fonts;
@@ -298,8 +298,8 @@ namespace Project_Live.Classes.Custom_Controls
                 string input = FilterTextBox.Text;
                 // Case-insensitive substring match over the full list; empty text restores every
                 // family. Before OnLoad, permFontFamilies is null and the exception is swallowed.
-                var filteredOut = permFontFamilies.Where(s => s.fontFamilyStr.ToLower().Contains(input.ToLower())).ToList();
-                fontFamilies = filteredOut;
+                var filtered = permFontFamilies.Where(s => s.fontFamilyStr.ToLower().Contains(input.ToLower())).ToList();
+                fontFamilies = filtered;
             }
             catch (Exception)
             {
