@@ -206,14 +206,14 @@ namespace Project_Live.Classes.Custom_Controls
         private void SelectColor(object sender, RoutedEventArgs e)
         {
             
-            colorSelector v  = new colorSelector(selectedColor);
+            colorSelector dialog  = new colorSelector(selectedColor);
             
-            var result = v.ShowDialog();
+            var result = dialog.ShowDialog();
 
             if (result == true)
             {
-                selectedColor = v.curColor;
-                selectedHex = v.rgbHex;
+                selectedColor = dialog.curColor;
+                selectedHex = dialog.rgbHex;
             }
         }
 

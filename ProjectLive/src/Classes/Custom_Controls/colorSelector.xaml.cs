@@ -62,9 +62,9 @@ namespace Project_Live.Classes.Custom_Controls
         {
             using (var screenPixel = new System.Drawing.Bitmap(1, 1))
             {
-                using (var gdest = Graphics.FromImage(screenPixel))
+                using (var graphics = Graphics.FromImage(screenPixel))
                 {
-                    gdest.CopyFromScreen(position,
+                    graphics.CopyFromScreen(position,
                                         new Point(0, 0),
                                         new System.Drawing.Size(1, 1));
                 }
@@ -216,12 +216,12 @@ namespace Project_Live.Classes.Custom_Controls
         /// </summary>
         public void setR(object sender, EventArgs e)
         {
-            int v = (int)RSelector.currentValue;
+            int value = (int)RSelector.currentValue;
 
             Color c = new Color()
             {
                 A = 255,
-                R = (byte)v,
+                R = (byte)value,
                 G = rgbG,
                 B = rgbB
             };
@@ -234,13 +234,13 @@ namespace Project_Live.Classes.Custom_Controls
 
         public void setG(object sender, EventArgs e)
         {
-            int v = (int)GSelector.currentValue;
+            int value = (int)GSelector.currentValue;
 
             Color c = new Color()
             {
                 A = 255,
                 R = rgbR,
-                G = (byte)v,
+                G = (byte)value,
                 B = rgbB
             };
             setColors(c);
@@ -252,14 +252,14 @@ namespace Project_Live.Classes.Custom_Controls
 
         public void setB(object sender, EventArgs e)
         {
-            int v = (int)BSelector.currentValue;
+            int value = (int)BSelector.currentValue;
 
             Color c = new Color()
             {
                 A = 255,
                 R = rgbR,
                 G = rgbG,
-                B = (byte)v
+                B = (byte)value
             };
             setColors(c);
             if (((numericUpDown)sender).IsFocused)
@@ -396,11 +396,11 @@ namespace Project_Live.Classes.Custom_Controls
                 var sMaxIndex = numbers.IndexOf(sMaxValue);
 
 
-                int diff12 = 255 - maxValue;
-                int diff23 = 255 - sMaxValue;
+                int maxDiff = 255 - maxValue;
+                int sMaxDiff = 255 - sMaxValue;
 
                 maxValue = 255;
-                int avDiff = ((diff12 + diff23)/2);
+                int avDiff = ((maxDiff + sMaxDiff)/2);
                
                 // A dark color can drop below 0, which stops at 0 instead of wrapping round.
                 sMaxValue = (byte) Math.Max(sMaxValue - avDiff, 0);
