@@ -160,7 +160,7 @@ namespace Project_Live.Classes.Custom_Controls
         /// Samples continuously only while the left button is held, so hovering alone changes
         /// nothing.
         /// </summary>
-        private void Canv1_OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void SelectionRectangle_OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
@@ -169,7 +169,7 @@ namespace Project_Live.Classes.Custom_Controls
             }
         }
 
-        private void Canv1_OnMouseDown(object sender, MouseButtonEventArgs e)
+        private void SelectionRectangle_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             SelectionRectangle.Focus();
             Color c = GetPixel(FormsCursor.Position);
