@@ -524,7 +524,7 @@ namespace Project_Live.Views
 	/// Shows the target only when the bound int is 0; any other value collapses it. The value must
 	/// be a boxed int, or the cast throws.
 	/// </summary>
-	public class intToVisbilityValueConverter : IValueConverter
+	public class intToVisibilityValueConverter : IValueConverter
 	{
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
