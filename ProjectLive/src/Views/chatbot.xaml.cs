@@ -468,7 +468,7 @@ namespace Project_Live.Views
 			}
 		}
 
-		private void invokeDecrpytPasswordAuth()
+		private void invokeDecryptPasswordAuth()
 		{
 			string passwordAttempt = PasswordCheckTextBox.Password;
 			chatbotViewModel chatVM = globalFields.globalChatVM;
@@ -483,7 +483,7 @@ namespace Project_Live.Views
 			// Return submits the password, the same as the unlock button.
 			if (e.Key == Key.Return)
 			{
-				invokeDecrpytPasswordAuth();
+				invokeDecryptPasswordAuth();
 			}
 		}
 
@@ -504,7 +504,7 @@ namespace Project_Live.Views
 
 		private void decryptPasswordAuth(object sender, RoutedEventArgs e)
 		{
-			invokeDecrpytPasswordAuth();
+			invokeDecryptPasswordAuth();
 		}
 
 		private void ForgotPassword(object sender, MouseButtonEventArgs e)
