@@ -111,9 +111,9 @@ namespace Project_Live.Views
 			{
 				Dispatcher.Invoke(() =>
 				{
-					botConfig m = globalFields.globalChatVM.config;
-					AddModTextBlock.Text = "Please add \"" + m.botName + "\" as a moderator using the following command:";
-					AddModTextBox.Text = "/mod " + m.botName;
+					botConfig config = globalFields.globalChatVM.config;
+					AddModTextBlock.Text = "Please add \"" + config.botName + "\" as a moderator using the following command:";
+					AddModTextBox.Text = "/mod " + config.botName;
 					ModWarningContainer.Visibility = Visibility.Visible;
 				});
 			}
