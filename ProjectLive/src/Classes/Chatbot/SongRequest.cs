@@ -34,8 +34,7 @@ namespace Project_Live.Classes.Chatbot {
 			get {
 				// duration is in seconds: 215 shows as 3:35. The format has no hour part, so 3725
 				// shows as 2:05.
-				TimeSpan p = new TimeSpan(0, 0, duration);
-				return p.ToString("m\\:ss");
+				return new TimeSpan(0, 0, duration).ToString("m\\:ss");
 			}
 		}
 
