@@ -111,9 +111,9 @@ namespace Project_Live.Views
 			{
 				Dispatcher.Invoke(() =>
 				{
-					botConfig m = globalFields.globalChatVM.config;
-					AddModTextBlock.Text = "Please add \"" + m.botName + "\" as a moderator using the following command:";
-					AddModTextBox.Text = "/mod " + m.botName;
+					botConfig config = globalFields.globalChatVM.config;
+					AddModTextBlock.Text = "Please add \"" + config.botName + "\" as a moderator using the following command:";
+					AddModTextBox.Text = "/mod " + config.botName;
 					ModWarningContainer.Visibility = Visibility.Visible;
 				});
 			}
@@ -468,7 +468,7 @@ namespace Project_Live.Views
 			}
 		}
 
-		private void invokeDecrpytPasswordAuth()
+		private void invokeDecryptPasswordAuth()
 		{
 			string passwordAttempt = PasswordCheckTextBox.Password;
 			chatbotViewModel chatVM = globalFields.globalChatVM;
@@ -483,7 +483,7 @@ namespace Project_Live.Views
 			// Return submits the password, the same as the unlock button.
 			if (e.Key == Key.Return)
 			{
-				invokeDecrpytPasswordAuth();
+				invokeDecryptPasswordAuth();
 			}
 		}
 
@@ -504,7 +504,7 @@ namespace Project_Live.Views
 
 		private void decryptPasswordAuth(object sender, RoutedEventArgs e)
 		{
-			invokeDecrpytPasswordAuth();
+			invokeDecryptPasswordAuth();
 		}
 
 		private void ForgotPassword(object sender, MouseButtonEventArgs e)
@@ -524,7 +524,7 @@ namespace Project_Live.Views
 	/// Shows the target only when the bound int is 0; any other value collapses it. The value must
 	/// be a boxed int, or the cast throws.
 	/// </summary>
-	public class intToVisbilityValueConverter : IValueConverter
+	public class intToVisibilityValueConverter : IValueConverter
 	{
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
