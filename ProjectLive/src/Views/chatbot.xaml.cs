@@ -59,7 +59,7 @@ namespace Project_Live.Views
 				// the same height the hide animation leaves it.
 				PlayerContainer.Height = 60;
 			}
-			globalFields.globalChatVM.songFinshed += (o, e) =>
+			globalFields.globalChatVM.songFinished += (o, e) =>
 			{
 				SongRequestBrowser.Reload();
 			};

@@ -56,7 +56,7 @@ namespace Project_Live.Classes.Chatbot
         private int _volume = 100;
         private bool _isSongPlaying;
         private bool _canExecute = true;
-        public EventHandler songFinshed;
+        public EventHandler songFinished;
         public EventHandler playlistFinished;
 
         #region Commands
