@@ -1309,9 +1309,9 @@ namespace Project_Live.Classes.Chatbot
 
         private async void loginBot()
         {
-            if (!test)
+            if (!botTokenRefreshed)
             {
-                test = true;
+                botTokenRefreshed = true;
                 reAuthThenRelog(AccountType.Bot);
                 return;
             }
@@ -1379,14 +1379,14 @@ namespace Project_Live.Classes.Chatbot
             }
         }
 
-        bool test = true;
-        bool testStreamer = true;
+        bool botTokenRefreshed = true;
+        bool streamerTokenRefreshed = true;
 
         private async void loginStreamer()
         {
-            if (!testStreamer)
+            if (!streamerTokenRefreshed)
             {
-                testStreamer = true;
+                streamerTokenRefreshed = true;
                 reAuthThenRelog(AccountType.Channel);
                 return;
             }
