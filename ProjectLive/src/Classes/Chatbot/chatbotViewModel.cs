@@ -593,17 +593,17 @@ namespace Project_Live.Classes.Chatbot
             }
             else
             {
-                string search1 = "watch?v=";
-                string search2 = "be/";
-                if (searchTerm.Contains(search1))
+                string watchPrefix = "watch?v=";
+                string shortLinkPrefix = "be/";
+                if (searchTerm.Contains(watchPrefix))
                 {
-                    int startPos = searchTerm.IndexOf(search1) + search1.Length;
+                    int startPos = searchTerm.IndexOf(watchPrefix) + watchPrefix.Length;
                     // The id ends where further parameters such as a timestamp begin.
                     id = searchTerm.Substring(startPos).Split('&', '?', '#')[0];
                 }
                 else
                 {
-                    int startPos = searchTerm.IndexOf(search2) + search2.Length;
+                    int startPos = searchTerm.IndexOf(shortLinkPrefix) + shortLinkPrefix.Length;
                     id = searchTerm.Substring(startPos).Split('&', '?', '#')[0];
                 }
             }
@@ -1058,11 +1058,11 @@ namespace Project_Live.Classes.Chatbot
                 return;
             }
             config.isPasswordEnabled = true;
-            twitchResponse creds1 = botCredentials;
-            twitchResponse creds2 = channelCredentials;
+            twitchResponse botDetails = botCredentials;
+            twitchResponse channelDetails = channelCredentials;
             entropy = Encoding.ASCII.GetBytes(pass);
-            saveAuthDetails(creds1);
-            saveAuthDetails(creds2);
+            saveAuthDetails(botDetails);
+            saveAuthDetails(channelDetails);
             DecryptSuccessful?.Invoke(this, new EventArgs());
             loginToChat();
         }
@@ -1981,8 +1981,8 @@ namespace Project_Live.Classes.Chatbot
                     uid = part.Replace("user-id=", "");
                 }
             }
-            string[] strArr = commandStr.Split(' ');
-            string initial = strArr[0].ToLower();
+            string[] words = commandStr.Split(' ');
+            string initial = words[0].ToLower();
 
 
 
@@ -2003,9 +2003,9 @@ namespace Project_Live.Classes.Chatbot
                     {
                         try
                         {
-                            flightVM.preDep = strArr[1].ToUpper();
-                            flightVM.preArr = strArr[2].ToUpper();
-                            flightVM.preCallsign = strArr[3].ToUpper();
+                            flightVM.preDep = words[1].ToUpper();
+                            flightVM.preArr = words[2].ToUpper();
+                            flightVM.preCallsign = words[3].ToUpper();
                             var result = flightVM.setFlight();
                             if (!result.Item1)
                             {
@@ -2041,7 +2041,7 @@ namespace Project_Live.Classes.Chatbot
                                 string arrival = flightVM.arr;
                                 flightVM.preArr = flightVM.dep;
                                 flightVM.preDep = arrival;
-                                flightVM.preCallsign = strArr[1].ToUpper();
+                                flightVM.preCallsign = words[1].ToUpper();
                                 var result = flightVM.setFlight();
                                 if (!result.Item1)
                                 {
@@ -2079,7 +2079,7 @@ namespace Project_Live.Classes.Chatbot
                     {
                         try
                         {
-                            double landing = Convert.ToDouble(strArr[1]);
+                            double landing = Convert.ToDouble(words[1]);
                             onLand(landing);
                         }
                         catch (IndexOutOfRangeException)
@@ -2093,7 +2093,7 @@ namespace Project_Live.Classes.Chatbot
                     }
                 }
             }
-            string[] strArr2 = commandStr.Split(new char[] { ' ' }, 2);
+            string[] commandAndArgument = commandStr.Split(new char[] { ' ' }, 2);
 
             #endregion
 
@@ -2113,9 +2113,9 @@ namespace Project_Live.Classes.Chatbot
                             accessLevel = 1;
                         }
                     }
-                    if (accessLevel >= config.songRequestEntryLevel && strArr2.Length > 1)
+                    if (accessLevel >= config.songRequestEntryLevel && commandAndArgument.Length > 1)
                     {
-                        addSongRequest(strArr2[1], user);
+                        addSongRequest(commandAndArgument[1], user);
                     }
                     return;
 
@@ -2140,8 +2140,8 @@ namespace Project_Live.Classes.Chatbot
                         accessLevel = 1;
                     }
                 }
-                if (accessLevel >= config.competitionEntryLevel && strArr2.Length > 1)
-                    addLandingPrediction(strArr2[1], user);
+                if (accessLevel >= config.competitionEntryLevel && commandAndArgument.Length > 1)
+                    addLandingPrediction(commandAndArgument[1], user);
                 return;
             }
             twitchCommand commandToExecute = findCommandToExecute(commandStr);
@@ -2310,9 +2310,9 @@ namespace Project_Live.Classes.Chatbot
 
         private string getJsonValue(string json, string id)
         {
-            string search6 = "\"" + id + "\":";
-            var startPos6 = json.IndexOf(search6) + search6.Length;
-            var remainder = json.Substring(startPos6);
+            string search = "\"" + id + "\":";
+            var startPos = json.IndexOf(search) + search.Length;
+            var remainder = json.Substring(startPos);
             remainder = remainder.Replace("\"", "");
             string found_data;
             try
