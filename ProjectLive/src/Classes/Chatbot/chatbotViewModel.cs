@@ -770,8 +770,8 @@ namespace Project_Live.Classes.Chatbot
                 {
                     chnlCredsEnc = readCreds(channelCredsUri);
                 }
-                byte[] byteArr = Unprotect(type == AccountType.Bot ? botCredsEnc : chnlCredsEnc);
-                string xml = Encoding.ASCII.GetString(byteArr);
+                byte[] decrypted = Unprotect(type == AccountType.Bot ? botCredsEnc : chnlCredsEnc);
+                string xml = Encoding.ASCII.GetString(decrypted);
                 return deSerializeCreds(xml);
             }
             catch (Exception)
@@ -782,12 +782,12 @@ namespace Project_Live.Classes.Chatbot
         private bool encrypt(twitchResponse details, AccountType type)
         {
             string xml = serializeCreds(details);
-            byte[] temp = Protect(Encoding.ASCII.GetBytes(xml));
+            byte[] encrypted = Protect(Encoding.ASCII.GetBytes(xml));
             var di = Directory.CreateDirectory(credDirectory);
             di.Attributes = FileAttributes.Hidden | FileAttributes.Directory;
             try
             {
-                setCreds(temp, type);
+                setCreds(encrypted, type);
             }
             catch (Exception)
             {
@@ -1665,8 +1665,8 @@ namespace Project_Live.Classes.Chatbot
         {
             if (message.StartsWith(":jtv!jtv@jtv.tmi.twitch.tv PRIVMSG") && message.Contains("is now hosting you"))
             {
-                string temp = message.Split(new[] { " :" }, StringSplitOptions.None)[1];
-                string hoster = temp.Substring(0, temp.IndexOf(" "));
+                string text = message.Split(new[] { " :" }, StringSplitOptions.None)[1];
+                string hoster = text.Substring(0, text.IndexOf(" "));
                 int count = 0;
                 if (message.Contains("viewers"))
                 {
@@ -1690,8 +1690,8 @@ namespace Project_Live.Classes.Chatbot
             }
             if (message.Contains("USERNOTICE"))
             {
-                string[] temp = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
-                string[] tagInfo = temp[0].Split(';');
+                string[] parts = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
+                string[] tagInfo = parts[0].Split(';');
                 bool isRaid = false;
                 bool isSub = false;
                 bool isResub = false;
@@ -1699,9 +1699,9 @@ namespace Project_Live.Classes.Chatbot
                 int monthCount = 0;
                 string subMsg = "";
                 int subTier = 0;
-                if (temp.Length > 2)
+                if (parts.Length > 2)
                 {
-                    subMsg = temp[2];
+                    subMsg = parts[2];
                 }
                 string raider = "";
                 int raiderSize = 0;
@@ -1944,19 +1944,19 @@ namespace Project_Live.Classes.Chatbot
             {
                 return;
             }
-            string[] temp = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
+            string[] parts = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
             string user;
             string commandStr;
             try
             {
-                user = temp[1].Substring(0, temp[1].IndexOf("!"));
-                commandStr = temp[2];
+                user = parts[1].Substring(0, parts[1].IndexOf("!"));
+                commandStr = parts[2];
             }
             catch (Exception e)
             {
                 return;
             }
-            string[] tagInfo = temp[0].Split(';');
+            string[] tagInfo = parts[0].Split(';');
             string uid = "";
             int accessLevel = 0;
             bool isVip = false;
@@ -2471,7 +2471,7 @@ namespace Project_Live.Classes.Chatbot
         {
             twitchResponse details = (twitchResponse)param;
             string xml = serializeCreds(details);
-            var temp = Protect(Encoding.ASCII.GetBytes(xml));
+            var encrypted = Protect(Encoding.ASCII.GetBytes(xml));
             var di = Directory.CreateDirectory(credDirectory);
             di.Attributes = FileAttributes.Hidden | FileAttributes.Directory;
             string json = await decodeJwt(details.id_token);
@@ -2487,13 +2487,13 @@ namespace Project_Live.Classes.Chatbot
             string id = getJsonValue(json, "sub");
             if (details.accountType == AccountType.Bot)
             {
-                setCreds(temp, details.accountType);
+                setCreds(encrypted, details.accountType);
                 config.botName = name;
                 config.botId = id;
             }
             else
             {
-                setCreds(temp, details.accountType);
+                setCreds(encrypted, details.accountType);
                 config.streamerName = name;
                 config.streamerId = id;
                 botStatusBrush = Brushes.DarkGreen;
