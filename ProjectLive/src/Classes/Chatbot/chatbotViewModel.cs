@@ -267,18 +267,18 @@ namespace Project_Live.Classes.Chatbot
             }
         }
 
-        private void filterCommands(string s)
+        private void filterCommands(string searchText)
         {
-            if (s == "")
+            if (searchText == "")
             {
                 commands = config.commands;
                 return;
             }
-            s = s.ToLower();
+            searchText = searchText.ToLower();
             commands = new ObservableCollection<twitchCommand>();
             foreach (var command in config.commands)
             {
-                if (command.activationText.ToLower().Contains(s) || command.response.ToLower().Contains(s))
+                if (command.activationText.ToLower().Contains(searchText) || command.response.ToLower().Contains(searchText))
                 {
                     commands.Add(command);
                 }
@@ -298,18 +298,18 @@ namespace Project_Live.Classes.Chatbot
             }
         }
 
-        private void filterTimers(string s)
+        private void filterTimers(string searchText)
         {
-            if (s == "")
+            if (searchText == "")
             {
                 timers = config.timers;
                 return;
             }
-            s = s.ToLower();
+            searchText = searchText.ToLower();
             timers = new ObservableCollection<twitchTimer>();
             foreach (var timer in config.timers)
             {
-                if (timer.name.ToLower().Contains(s) || timer.response.ToLower().Contains(s))
+                if (timer.name.ToLower().Contains(searchText) || timer.response.ToLower().Contains(searchText))
                 {
                     timers.Add(timer);
                 }
@@ -688,8 +688,8 @@ namespace Project_Live.Classes.Chatbot
         }
         private void deleteSongRequest(object param)
         {
-            songRequest r = (songRequest)param;
-            config.songRequests.Remove(r);
+            songRequest request = (songRequest)param;
+            config.songRequests.Remove(request);
         }
         public static void Swap<T>(IList<T> list, int indexA, int indexB)
         {
@@ -699,8 +699,8 @@ namespace Project_Live.Classes.Chatbot
         }
         private void moveUpSongRequest(object param)
         {
-            songRequest r = (songRequest)param;
-            int index = config.songRequests.IndexOf(r);
+            songRequest request = (songRequest)param;
+            int index = config.songRequests.IndexOf(request);
             if (index == 0)
             {
                 return;
@@ -709,8 +709,8 @@ namespace Project_Live.Classes.Chatbot
         }
         private void moveDownSongRequest(object param)
         {
-            songRequest r = (songRequest)param;
-            int index = config.songRequests.IndexOf(r);
+            songRequest request = (songRequest)param;
+            int index = config.songRequests.IndexOf(request);
             if (index == config.songRequests.Count - 1)
             {
                 return;
@@ -1892,15 +1892,15 @@ namespace Project_Live.Classes.Chatbot
                 OnPropertyChanged("logStreamer");
             }
         }
-        void writeLog(string s)
+        void writeLog(string text)
         {
             DateTime date = DateTime.Now;
-            log += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + s + Environment.NewLine;
+            log += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + text + Environment.NewLine;
         }
-        void writeLogStreamer(string s)
+        void writeLogStreamer(string text)
         {
             DateTime date = DateTime.Now;
-            logStreamer += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + s + Environment.NewLine;
+            logStreamer += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + text + Environment.NewLine;
         }
 
         private void send(string message, bool flush)
@@ -2245,36 +2245,36 @@ namespace Project_Live.Classes.Chatbot
 
         private string populateMessageArgs(string message, string response, string username, string activationText)
         {
-            string[] arr;
+            string[] arguments;
             if (message.Equals(activationText))
             {
-                arr = new string[0];
+                arguments = new string[0];
             }
             else
             {
-                arr = message.Replace(activationText + " ", "").Split(' ');
+                arguments = message.Replace(activationText + " ", "").Split(' ');
             }
             string finalResponse = response;
             int i;
             for (i = 0; i < 10; i++)
             {
                 string tag = "$(" + i.ToString() + ")";
-                if (i < arr.Length)
+                if (i < arguments.Length)
                 {
-                    finalResponse = finalResponse.Replace(tag, viewerText(arr[i]));
+                    finalResponse = finalResponse.Replace(tag, viewerText(arguments[i]));
                 }
                 else
                 {
                     finalResponse = finalResponse.Replace(tag, "");
                 }
             }
-            if (arr.Length < 1)
+            if (arguments.Length < 1)
             {
                 finalResponse = finalResponse.Replace("$(query)", "");
             }
             else
             {
-                finalResponse = finalResponse.Replace("$(query)", Uri.EscapeDataString(arr[0]));
+                finalResponse = finalResponse.Replace("$(query)", Uri.EscapeDataString(arguments[0]));
             }
 
             finalResponse = finalResponse.Replace("$(user)", username);
@@ -2329,11 +2329,11 @@ namespace Project_Live.Classes.Chatbot
 
         #region Encrypting/decrypting, network methods
 
-        private string serializeCreds(twitchResponse o)
+        private string serializeCreds(twitchResponse creds)
         {
             StringWriter sw = new StringWriter();
             XmlSerializer serializer = new XmlSerializer(typeof(twitchResponse));
-            serializer.Serialize(sw, o);
+            serializer.Serialize(sw, creds);
             return sw.ToString();
         }
         private twitchResponse deSerializeCreds(string xml)
@@ -2753,11 +2753,11 @@ namespace Project_Live.Classes.Chatbot
 
 
 
-            string _prediction = new String(predictionStr.Where(c => Char.IsDigit(c)).ToArray());
-            if (string.IsNullOrEmpty(_prediction))
+            string predictionDigits = new String(predictionStr.Where(c => Char.IsDigit(c)).ToArray());
+            if (string.IsNullOrEmpty(predictionDigits))
                 return;
             //prediction value is VSpeed, not a measurement of height
-            int prediction = -Convert.ToInt32(_prediction);
+            int prediction = -Convert.ToInt32(predictionDigits);
             int maxLimit = Math.Max(config.predictionLimitA, config.predictionLimitB);
             int minLimit = Math.Min(config.predictionLimitA, config.predictionLimitB);
             if (minLimit > prediction || prediction > maxLimit)
