@@ -56,7 +56,7 @@ namespace Project_Live.Classes.Chatbot
         private int _volume = 100;
         private bool _isSongPlaying;
         private bool _canExecute = true;
-        public EventHandler songFinshed;
+        public EventHandler songFinished;
         public EventHandler playlistFinished;
 
         #region Commands
@@ -267,18 +267,18 @@ namespace Project_Live.Classes.Chatbot
             }
         }
 
-        private void filterCommands(string s)
+        private void filterCommands(string searchText)
         {
-            if (s == "")
+            if (searchText == "")
             {
                 commands = config.commands;
                 return;
             }
-            s = s.ToLower();
+            searchText = searchText.ToLower();
             commands = new ObservableCollection<twitchCommand>();
             foreach (var command in config.commands)
             {
-                if (command.activationText.ToLower().Contains(s) || command.response.ToLower().Contains(s))
+                if (command.activationText.ToLower().Contains(searchText) || command.response.ToLower().Contains(searchText))
                 {
                     commands.Add(command);
                 }
@@ -298,18 +298,18 @@ namespace Project_Live.Classes.Chatbot
             }
         }
 
-        private void filterTimers(string s)
+        private void filterTimers(string searchText)
         {
-            if (s == "")
+            if (searchText == "")
             {
                 timers = config.timers;
                 return;
             }
-            s = s.ToLower();
+            searchText = searchText.ToLower();
             timers = new ObservableCollection<twitchTimer>();
             foreach (var timer in config.timers)
             {
-                if (timer.name.ToLower().Contains(s) || timer.response.ToLower().Contains(s))
+                if (timer.name.ToLower().Contains(searchText) || timer.response.ToLower().Contains(searchText))
                 {
                     timers.Add(timer);
                 }
@@ -593,17 +593,17 @@ namespace Project_Live.Classes.Chatbot
             }
             else
             {
-                string search1 = "watch?v=";
-                string search2 = "be/";
-                if (searchTerm.Contains(search1))
+                string watchPrefix = "watch?v=";
+                string shortLinkPrefix = "be/";
+                if (searchTerm.Contains(watchPrefix))
                 {
-                    int startPos = searchTerm.IndexOf(search1) + search1.Length;
+                    int startPos = searchTerm.IndexOf(watchPrefix) + watchPrefix.Length;
                     // The id ends where further parameters such as a timestamp begin.
                     id = searchTerm.Substring(startPos).Split('&', '?', '#')[0];
                 }
                 else
                 {
-                    int startPos = searchTerm.IndexOf(search2) + search2.Length;
+                    int startPos = searchTerm.IndexOf(shortLinkPrefix) + shortLinkPrefix.Length;
                     id = searchTerm.Substring(startPos).Split('&', '?', '#')[0];
                 }
             }
@@ -688,8 +688,8 @@ namespace Project_Live.Classes.Chatbot
         }
         private void deleteSongRequest(object param)
         {
-            songRequest r = (songRequest)param;
-            config.songRequests.Remove(r);
+            songRequest request = (songRequest)param;
+            config.songRequests.Remove(request);
         }
         public static void Swap<T>(IList<T> list, int indexA, int indexB)
         {
@@ -699,8 +699,8 @@ namespace Project_Live.Classes.Chatbot
         }
         private void moveUpSongRequest(object param)
         {
-            songRequest r = (songRequest)param;
-            int index = config.songRequests.IndexOf(r);
+            songRequest request = (songRequest)param;
+            int index = config.songRequests.IndexOf(request);
             if (index == 0)
             {
                 return;
@@ -709,8 +709,8 @@ namespace Project_Live.Classes.Chatbot
         }
         private void moveDownSongRequest(object param)
         {
-            songRequest r = (songRequest)param;
-            int index = config.songRequests.IndexOf(r);
+            songRequest request = (songRequest)param;
+            int index = config.songRequests.IndexOf(request);
             if (index == config.songRequests.Count - 1)
             {
                 return;
@@ -770,8 +770,8 @@ namespace Project_Live.Classes.Chatbot
                 {
                     chnlCredsEnc = readCreds(channelCredsUri);
                 }
-                byte[] byteArr = Unprotect(type == AccountType.Bot ? botCredsEnc : chnlCredsEnc);
-                string xml = Encoding.ASCII.GetString(byteArr);
+                byte[] decrypted = Unprotect(type == AccountType.Bot ? botCredsEnc : chnlCredsEnc);
+                string xml = Encoding.ASCII.GetString(decrypted);
                 return deSerializeCreds(xml);
             }
             catch (Exception)
@@ -782,12 +782,12 @@ namespace Project_Live.Classes.Chatbot
         private bool encrypt(twitchResponse details, AccountType type)
         {
             string xml = serializeCreds(details);
-            byte[] temp = Protect(Encoding.ASCII.GetBytes(xml));
+            byte[] encrypted = Protect(Encoding.ASCII.GetBytes(xml));
             var di = Directory.CreateDirectory(credDirectory);
             di.Attributes = FileAttributes.Hidden | FileAttributes.Directory;
             try
             {
-                setCreds(temp, type);
+                setCreds(encrypted, type);
             }
             catch (Exception)
             {
@@ -1058,11 +1058,11 @@ namespace Project_Live.Classes.Chatbot
                 return;
             }
             config.isPasswordEnabled = true;
-            twitchResponse creds1 = botCredentials;
-            twitchResponse creds2 = channelCredentials;
+            twitchResponse botDetails = botCredentials;
+            twitchResponse channelDetails = channelCredentials;
             entropy = Encoding.ASCII.GetBytes(pass);
-            saveAuthDetails(creds1);
-            saveAuthDetails(creds2);
+            saveAuthDetails(botDetails);
+            saveAuthDetails(channelDetails);
             DecryptSuccessful?.Invoke(this, new EventArgs());
             loginToChat();
         }
@@ -1309,9 +1309,9 @@ namespace Project_Live.Classes.Chatbot
 
         private async void loginBot()
         {
-            if (!test)
+            if (!botTokenRefreshed)
             {
-                test = true;
+                botTokenRefreshed = true;
                 reAuthThenRelog(AccountType.Bot);
                 return;
             }
@@ -1379,14 +1379,14 @@ namespace Project_Live.Classes.Chatbot
             }
         }
 
-        bool test = true;
-        bool testStreamer = true;
+        bool botTokenRefreshed = true;
+        bool streamerTokenRefreshed = true;
 
         private async void loginStreamer()
         {
-            if (!testStreamer)
+            if (!streamerTokenRefreshed)
             {
-                testStreamer = true;
+                streamerTokenRefreshed = true;
                 reAuthThenRelog(AccountType.Channel);
                 return;
             }
@@ -1665,8 +1665,8 @@ namespace Project_Live.Classes.Chatbot
         {
             if (message.StartsWith(":jtv!jtv@jtv.tmi.twitch.tv PRIVMSG") && message.Contains("is now hosting you"))
             {
-                string temp = message.Split(new[] { " :" }, StringSplitOptions.None)[1];
-                string hoster = temp.Substring(0, temp.IndexOf(" "));
+                string text = message.Split(new[] { " :" }, StringSplitOptions.None)[1];
+                string hoster = text.Substring(0, text.IndexOf(" "));
                 int count = 0;
                 if (message.Contains("viewers"))
                 {
@@ -1690,8 +1690,8 @@ namespace Project_Live.Classes.Chatbot
             }
             if (message.Contains("USERNOTICE"))
             {
-                string[] temp = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
-                string[] tagInfo = temp[0].Split(';');
+                string[] parts = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
+                string[] tagInfo = parts[0].Split(';');
                 bool isRaid = false;
                 bool isSub = false;
                 bool isResub = false;
@@ -1699,9 +1699,9 @@ namespace Project_Live.Classes.Chatbot
                 int monthCount = 0;
                 string subMsg = "";
                 int subTier = 0;
-                if (temp.Length > 2)
+                if (parts.Length > 2)
                 {
-                    subMsg = temp[2];
+                    subMsg = parts[2];
                 }
                 string raider = "";
                 int raiderSize = 0;
@@ -1892,15 +1892,15 @@ namespace Project_Live.Classes.Chatbot
                 OnPropertyChanged("logStreamer");
             }
         }
-        void writeLog(string s)
+        void writeLog(string text)
         {
             DateTime date = DateTime.Now;
-            log += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + s + Environment.NewLine;
+            log += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + text + Environment.NewLine;
         }
-        void writeLogStreamer(string s)
+        void writeLogStreamer(string text)
         {
             DateTime date = DateTime.Now;
-            logStreamer += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + s + Environment.NewLine;
+            logStreamer += date.ToString("MM/dd/yyyy HH:mm:ss") + " " + text + Environment.NewLine;
         }
 
         private void send(string message, bool flush)
@@ -1944,19 +1944,19 @@ namespace Project_Live.Classes.Chatbot
             {
                 return;
             }
-            string[] temp = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
+            string[] parts = message.Split(new[] { " :" }, 3, StringSplitOptions.None);
             string user;
             string commandStr;
             try
             {
-                user = temp[1].Substring(0, temp[1].IndexOf("!"));
-                commandStr = temp[2];
+                user = parts[1].Substring(0, parts[1].IndexOf("!"));
+                commandStr = parts[2];
             }
             catch (Exception e)
             {
                 return;
             }
-            string[] tagInfo = temp[0].Split(';');
+            string[] tagInfo = parts[0].Split(';');
             string uid = "";
             int accessLevel = 0;
             bool isVip = false;
@@ -1981,8 +1981,8 @@ namespace Project_Live.Classes.Chatbot
                     uid = part.Replace("user-id=", "");
                 }
             }
-            string[] strArr = commandStr.Split(' ');
-            string initial = strArr[0].ToLower();
+            string[] words = commandStr.Split(' ');
+            string initial = words[0].ToLower();
 
 
 
@@ -2003,9 +2003,9 @@ namespace Project_Live.Classes.Chatbot
                     {
                         try
                         {
-                            flightVM.preDep = strArr[1].ToUpper();
-                            flightVM.preArr = strArr[2].ToUpper();
-                            flightVM.preCallsign = strArr[3].ToUpper();
+                            flightVM.preDep = words[1].ToUpper();
+                            flightVM.preArr = words[2].ToUpper();
+                            flightVM.preCallsign = words[3].ToUpper();
                             var result = flightVM.setFlight();
                             if (!result.Item1)
                             {
@@ -2041,7 +2041,7 @@ namespace Project_Live.Classes.Chatbot
                                 string arrival = flightVM.arr;
                                 flightVM.preArr = flightVM.dep;
                                 flightVM.preDep = arrival;
-                                flightVM.preCallsign = strArr[1].ToUpper();
+                                flightVM.preCallsign = words[1].ToUpper();
                                 var result = flightVM.setFlight();
                                 if (!result.Item1)
                                 {
@@ -2079,7 +2079,7 @@ namespace Project_Live.Classes.Chatbot
                     {
                         try
                         {
-                            double landing = Convert.ToDouble(strArr[1]);
+                            double landing = Convert.ToDouble(words[1]);
                             onLand(landing);
                         }
                         catch (IndexOutOfRangeException)
@@ -2093,7 +2093,7 @@ namespace Project_Live.Classes.Chatbot
                     }
                 }
             }
-            string[] strArr2 = commandStr.Split(new char[] { ' ' }, 2);
+            string[] commandAndArgument = commandStr.Split(new char[] { ' ' }, 2);
 
             #endregion
 
@@ -2113,9 +2113,9 @@ namespace Project_Live.Classes.Chatbot
                             accessLevel = 1;
                         }
                     }
-                    if (accessLevel >= config.songRequestEntryLevel && strArr2.Length > 1)
+                    if (accessLevel >= config.songRequestEntryLevel && commandAndArgument.Length > 1)
                     {
-                        addSongRequest(strArr2[1], user);
+                        addSongRequest(commandAndArgument[1], user);
                     }
                     return;
 
@@ -2140,8 +2140,8 @@ namespace Project_Live.Classes.Chatbot
                         accessLevel = 1;
                     }
                 }
-                if (accessLevel >= config.competitionEntryLevel && strArr2.Length > 1)
-                    addLandingPrediction(strArr2[1], user);
+                if (accessLevel >= config.competitionEntryLevel && commandAndArgument.Length > 1)
+                    addLandingPrediction(commandAndArgument[1], user);
                 return;
             }
             twitchCommand commandToExecute = findCommandToExecute(commandStr);
@@ -2245,36 +2245,36 @@ namespace Project_Live.Classes.Chatbot
 
         private string populateMessageArgs(string message, string response, string username, string activationText)
         {
-            string[] arr;
+            string[] arguments;
             if (message.Equals(activationText))
             {
-                arr = new string[0];
+                arguments = new string[0];
             }
             else
             {
-                arr = message.Replace(activationText + " ", "").Split(' ');
+                arguments = message.Replace(activationText + " ", "").Split(' ');
             }
             string finalResponse = response;
             int i;
             for (i = 0; i < 10; i++)
             {
                 string tag = "$(" + i.ToString() + ")";
-                if (i < arr.Length)
+                if (i < arguments.Length)
                 {
-                    finalResponse = finalResponse.Replace(tag, viewerText(arr[i]));
+                    finalResponse = finalResponse.Replace(tag, viewerText(arguments[i]));
                 }
                 else
                 {
                     finalResponse = finalResponse.Replace(tag, "");
                 }
             }
-            if (arr.Length < 1)
+            if (arguments.Length < 1)
             {
                 finalResponse = finalResponse.Replace("$(query)", "");
             }
             else
             {
-                finalResponse = finalResponse.Replace("$(query)", Uri.EscapeDataString(arr[0]));
+                finalResponse = finalResponse.Replace("$(query)", Uri.EscapeDataString(arguments[0]));
             }
 
             finalResponse = finalResponse.Replace("$(user)", username);
@@ -2310,9 +2310,9 @@ namespace Project_Live.Classes.Chatbot
 
         private string getJsonValue(string json, string id)
         {
-            string search6 = "\"" + id + "\":";
-            var startPos6 = json.IndexOf(search6) + search6.Length;
-            var remainder = json.Substring(startPos6);
+            string search = "\"" + id + "\":";
+            var startPos = json.IndexOf(search) + search.Length;
+            var remainder = json.Substring(startPos);
             remainder = remainder.Replace("\"", "");
             string found_data;
             try
@@ -2329,11 +2329,11 @@ namespace Project_Live.Classes.Chatbot
 
         #region Encrypting/decrypting, network methods
 
-        private string serializeCreds(twitchResponse o)
+        private string serializeCreds(twitchResponse creds)
         {
             StringWriter sw = new StringWriter();
             XmlSerializer serializer = new XmlSerializer(typeof(twitchResponse));
-            serializer.Serialize(sw, o);
+            serializer.Serialize(sw, creds);
             return sw.ToString();
         }
         private twitchResponse deSerializeCreds(string xml)
@@ -2471,7 +2471,7 @@ namespace Project_Live.Classes.Chatbot
         {
             twitchResponse details = (twitchResponse)param;
             string xml = serializeCreds(details);
-            var temp = Protect(Encoding.ASCII.GetBytes(xml));
+            var encrypted = Protect(Encoding.ASCII.GetBytes(xml));
             var di = Directory.CreateDirectory(credDirectory);
             di.Attributes = FileAttributes.Hidden | FileAttributes.Directory;
             string json = await decodeJwt(details.id_token);
@@ -2487,13 +2487,13 @@ namespace Project_Live.Classes.Chatbot
             string id = getJsonValue(json, "sub");
             if (details.accountType == AccountType.Bot)
             {
-                setCreds(temp, details.accountType);
+                setCreds(encrypted, details.accountType);
                 config.botName = name;
                 config.botId = id;
             }
             else
             {
-                setCreds(temp, details.accountType);
+                setCreds(encrypted, details.accountType);
                 config.streamerName = name;
                 config.streamerId = id;
                 botStatusBrush = Brushes.DarkGreen;
@@ -2753,11 +2753,11 @@ namespace Project_Live.Classes.Chatbot
 
 
 
-            string _prediction = new String(predictionStr.Where(c => Char.IsDigit(c)).ToArray());
-            if (string.IsNullOrEmpty(_prediction))
+            string predictionDigits = new String(predictionStr.Where(c => Char.IsDigit(c)).ToArray());
+            if (string.IsNullOrEmpty(predictionDigits))
                 return;
             //prediction value is VSpeed, not a measurement of height
-            int prediction = -Convert.ToInt32(_prediction);
+            int prediction = -Convert.ToInt32(predictionDigits);
             int maxLimit = Math.Max(config.predictionLimitA, config.predictionLimitB);
             int minLimit = Math.Min(config.predictionLimitA, config.predictionLimitB);
             if (minLimit > prediction || prediction > maxLimit)
