@@ -921,7 +921,7 @@ namespace Project_Live.Views
 
 				case PropertyType.TopTextTopMargin:
 					#region top text top margin
-					Grid gaga = CustomGrid(100);
+					Grid gridTopTextTopMargin = CustomGrid(100);
 					TextBlock TopMarginTitle2 = new TextBlock();
 					TopMarginTitle2.Text = "Top Margin";
 					numericUpDown topTextTopMarginSelector = new numericUpDown();
@@ -938,17 +938,17 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					gaga.Children.Add(TopMarginTitle2);
+					gridTopTextTopMargin.Children.Add(TopMarginTitle2);
 					Grid.SetColumn(TopMarginTitle2, 0);
-					gaga.Children.Add(topTextTopMarginSelector);
+					gridTopTextTopMargin.Children.Add(topTextTopMarginSelector);
 					Grid.SetColumn(topTextTopMarginSelector, 1);
-					PropertyStackPanel.Children.Add(gaga);
+					PropertyStackPanel.Children.Add(gridTopTextTopMargin);
 					break;
 				#endregion
 
 				case PropertyType.LandingRateTopMargin:
 					#region landing rate top margin
-					Grid gii = CustomGrid(100);
+					Grid gridLandingRateTopMargin = CustomGrid(100);
 					TextBlock LRTopMarginTitle2 = new TextBlock();
 					LRTopMarginTitle2.Text = "Top Margin";
 					numericUpDown topTextLandingRateTopMarginSelector = new numericUpDown();
@@ -963,11 +963,11 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					gii.Children.Add(LRTopMarginTitle2);
+					gridLandingRateTopMargin.Children.Add(LRTopMarginTitle2);
 					Grid.SetColumn(LRTopMarginTitle2, 0);
-					gii.Children.Add(topTextLandingRateTopMarginSelector);
+					gridLandingRateTopMargin.Children.Add(topTextLandingRateTopMarginSelector);
 					Grid.SetColumn(topTextLandingRateTopMarginSelector, 1);
-					PropertyStackPanel.Children.Add(gii);
+					PropertyStackPanel.Children.Add(gridLandingRateTopMargin);
 					break;
 				#endregion
 
@@ -995,11 +995,11 @@ namespace Project_Live.Views
 			bool? result = pathFileDialog.ShowDialog();
 			if (result == true)
 			{
-				overlayViewModel vv = OverlayEditor._overlayViewModel;
+				overlayViewModel overlayVM = OverlayEditor._overlayViewModel;
 				// The path is stored before the image is read. A file GDI+ cannot open, such as an
 				// SVG the filter offers, still becomes the element's path while its size and
 				// position stay as they were.
-				vv.currentPath = pathFileDialog.FileName;
+				overlayVM.currentPath = pathFileDialog.FileName;
 
 				//images and default sizes
 				try
@@ -1011,7 +1011,7 @@ namespace Project_Live.Views
 					// leaves this handler.
 					using (System.Drawing.Image img = System.Drawing.Image.FromFile(pathFileDialog.FileName))
 					{
-						vv.currentSize = new elementSize(img.Width, img.Height);
+						overlayVM.currentSize = new elementSize(img.Width, img.Height);
 
 						// Position is set to half the image size using integer division. A 1920 x
 						// 1080 image gives X 960 and Y 540, and an image 801 wide gives X 400.
