@@ -428,7 +428,7 @@ namespace Project_Live.Views
 				case PropertyType.IsCustomText:
 					#region is local text
 
-					Grid gridName = new Grid();
+					Grid gridTextDataTitle = new Grid();
 					TextBlock textLocalTextTitle = new TextBlock
 					{
 						Text = "Text Data",
@@ -437,7 +437,7 @@ namespace Project_Live.Views
 						VerticalAlignment = VerticalAlignment.Center,
 						FontFamily = (FontFamily)FindResource("SourceSansSemiBold")
 					};
-					gridName.Children.Add(textLocalTextTitle);
+					gridTextDataTitle.Children.Add(textLocalTextTitle);
 
 					Grid gridLocalText = PublicGrid;
 					// Column 0 stays 85 wide even with an empty label, so the switch lines up with
@@ -455,7 +455,7 @@ namespace Project_Live.Views
 					Grid.SetColumn(localTextSizeTitle, 0);
 					gridLocalText.Children.Add(localTextSwitch);
 					Grid.SetColumn(localTextSwitch, 1);
-					PropertyStackPanel.Children.Add(gridName);
+					PropertyStackPanel.Children.Add(gridTextDataTitle);
 					PropertyStackPanel.Children.Add(gridLocalText);
 					break;
 				#endregion
@@ -648,9 +648,9 @@ namespace Project_Live.Views
 					Grid gridDuration = PublicGrid;
 					// PublicGrid plus a third, 100-wide column for the "sec" label. The selector's
 					// right margin is 0 so the label sits right next to it.
-					ColumnDefinition columnDefinitionBackgroundSelectorTitle3 = new ColumnDefinition();
-					columnDefinitionBackgroundSelectorTitle3.Width = new GridLength(100);
-					gridDuration.ColumnDefinitions.Add(columnDefinitionBackgroundSelectorTitle3);
+					ColumnDefinition durationSecondsColumn = new ColumnDefinition();
+					durationSecondsColumn.Width = new GridLength(100);
+					gridDuration.ColumnDefinitions.Add(durationSecondsColumn);
 
 					TextBlock durationTitle = new TextBlock();
 					durationTitle.Text = "Duration";
@@ -736,8 +736,8 @@ namespace Project_Live.Views
 					#region bar color
 
 					Grid gridBarColor = CustomGrid(100);
-					TextBlock backgroundTitle2 = new TextBlock();
-					backgroundTitle2.Text = "Bar Color";
+					TextBlock barColorTitle = new TextBlock();
+					barColorTitle.Text = "Bar Color";
 					colorSelectionTextbox barColorPick = new colorSelectionTextbox();
                     barColorPick.Height = 28;
                     barColorPick.Margin = new Thickness( _leftMargin, 4, 20, 4);
@@ -747,8 +747,8 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					gridBarColor.Children.Add(backgroundTitle2);
-					Grid.SetColumn(backgroundTitle2, 0);
+					gridBarColor.Children.Add(barColorTitle);
+					Grid.SetColumn(barColorTitle, 0);
 					gridBarColor.Children.Add(barColorPick);
 					Grid.SetColumn(barColorPick, 1);
 					PropertyStackPanel.Children.Add(gridBarColor);
@@ -951,13 +951,13 @@ namespace Project_Live.Views
 					Grid gridLandingRateTopMargin = CustomGrid(100);
 					TextBlock LRTopMarginTitle2 = new TextBlock();
 					LRTopMarginTitle2.Text = "Top Margin";
-					numericUpDown topTextLandingRateTopMarginSelector = new numericUpDown();
-					topTextLandingRateTopMarginSelector.Height = 28;
-					topTextLandingRateTopMarginSelector.Margin = new Thickness( _leftMargin, 4, 20, 4);
-					topTextLandingRateTopMarginSelector.valueType = numericUpDown.numberValueType.Percentage;
-					topTextLandingRateTopMarginSelector.minValue = -1;
-					topTextLandingRateTopMarginSelector.maxValue = 1;
-					topTextLandingRateTopMarginSelector.SetBinding(numericUpDown.CurrentValueProperty, new Binding("currentLandingRateTopMargin")
+					numericUpDown landingRateTopMarginSelector = new numericUpDown();
+					landingRateTopMarginSelector.Height = 28;
+					landingRateTopMarginSelector.Margin = new Thickness( _leftMargin, 4, 20, 4);
+					landingRateTopMarginSelector.valueType = numericUpDown.numberValueType.Percentage;
+					landingRateTopMarginSelector.minValue = -1;
+					landingRateTopMarginSelector.maxValue = 1;
+					landingRateTopMarginSelector.SetBinding(numericUpDown.CurrentValueProperty, new Binding("currentLandingRateTopMargin")
 					{
 						UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 						Mode = BindingMode.TwoWay
@@ -965,8 +965,8 @@ namespace Project_Live.Views
 
 					gridLandingRateTopMargin.Children.Add(LRTopMarginTitle2);
 					Grid.SetColumn(LRTopMarginTitle2, 0);
-					gridLandingRateTopMargin.Children.Add(topTextLandingRateTopMarginSelector);
-					Grid.SetColumn(topTextLandingRateTopMarginSelector, 1);
+					gridLandingRateTopMargin.Children.Add(landingRateTopMarginSelector);
+					Grid.SetColumn(landingRateTopMarginSelector, 1);
 					PropertyStackPanel.Children.Add(gridLandingRateTopMargin);
 					break;
 				#endregion
