@@ -320,23 +320,23 @@ namespace Project_Live.Classes.Overlay_Controller
                     break;
 
                 case PropertyType.Position:
-                    coordHelper temChelper = new coordHelper();
-                    var posX = temChelper.getPosX(s);
-                    var posY = temChelper.getPosY(s);
+                    coordHelper positionHelper = new coordHelper();
+                    var posX = positionHelper.getPosX(s);
+                    var posY = positionHelper.getPosY(s);
                     isSet = "left: " + posX + "px; top: " + posY + "px";
                     break;
 
                 case PropertyType.Size:
-                    coordHelper tempSChelper = new coordHelper();
-                    var sizeX = tempSChelper.getPosX(s);
-                    var sizeY = tempSChelper.getPosY(s);
+                    coordHelper sizeHelper = new coordHelper();
+                    var sizeX = sizeHelper.getPosX(s);
+                    var sizeY = sizeHelper.getPosY(s);
                     isSet = "width: " + sizeX + "px; height: " + sizeY + "px";
                     break;
 
                 case PropertyType.Margin:
-                    coordHelper tempMargChelper = new coordHelper();
-                    var marginX = tempMargChelper.getPosX(s);
-                    var marginY = tempMargChelper.getPosY(s);
+                    coordHelper marginHelper = new coordHelper();
+                    var marginX = marginHelper.getPosX(s);
+                    var marginY = marginHelper.getPosY(s);
                     // Y comes first because CSS margin shorthand is top, right, bottom, left.
                     isSet = "margin: " + marginY + "px 0 0 " + marginX + "px";
                     break;
