@@ -275,35 +275,35 @@ namespace Project_Live.Classes.Overlay_Controller
             outlineColor = "";
             foreach (var item in list)
             {
-                var _isSetStyle = "";
-                var _isSetAttr = "";
+                var _propertyStyle = "";
+                var _propertyAttr = "";
                 var _propertyType = item.PropertyType;
                 var _propertyValue = item.PropertyValue;
                 // Each property goes either into the element's CSS rule or into its tag as an
                 // attribute, never both.
                 if (elementHelper.isSetCss(_propertyType))
                 {
-                    _isSetStyle = generateStyle(_propertyType, _propertyValue);
-                    stylesTemp = stylesTemp + _isSetStyle;
+                    _propertyStyle = generateStyle(_propertyType, _propertyValue);
+                    stylesTemp = stylesTemp + _propertyStyle;
                 }
                 else
                 { 
-                    _isSetAttr = generateAttribute(_propertyType, _propertyValue);
-                    attributesTemp = attributesTemp + _isSetAttr;
+                    _propertyAttr = generateAttribute(_propertyType, _propertyValue);
+                    attributesTemp = attributesTemp + _propertyAttr;
                 }
             }
             _style = _style + stylesTemp + newLine + "}";
 
-            var isSetList = new attrCss();
-            isSetList.Styles = _style;
-            isSetList.Attributes = attributesTemp;
+            var result = new attrCss();
+            result.Styles = _style;
+            result.Attributes = attributesTemp;
 
-            return isSetList;
+            return result;
         }
 
         public string generateStyle(PropertyType t, String s)
         {
-            var isSet = "";
+            var style = "";
             if (String.IsNullOrEmpty(s))
             {
                 // Empty values produce no declaration at all.
@@ -316,21 +316,21 @@ namespace Project_Live.Classes.Overlay_Controller
                         return "";
                     }
                 case PropertyType.Opacity:
-                    isSet = "opacity: " + s;
+                    style = "opacity: " + s;
                     break;
 
                 case PropertyType.Position:
                     coordHelper positionHelper = new coordHelper();
                     var posX = positionHelper.getPosX(s);
                     var posY = positionHelper.getPosY(s);
-                    isSet = "left: " + posX + "px; top: " + posY + "px";
+                    style = "left: " + posX + "px; top: " + posY + "px";
                     break;
 
                 case PropertyType.Size:
                     coordHelper sizeHelper = new coordHelper();
                     var sizeX = sizeHelper.getPosX(s);
                     var sizeY = sizeHelper.getPosY(s);
-                    isSet = "width: " + sizeX + "px; height: " + sizeY + "px";
+                    style = "width: " + sizeX + "px; height: " + sizeY + "px";
                     break;
 
                 case PropertyType.Margin:
@@ -338,7 +338,7 @@ namespace Project_Live.Classes.Overlay_Controller
                     var marginX = marginHelper.getPosX(s);
                     var marginY = marginHelper.getPosY(s);
                     // Y comes first because CSS margin shorthand is top, right, bottom, left.
-                    isSet = "margin: " + marginY + "px 0 0 " + marginX + "px";
+                    style = "margin: " + marginY + "px 0 0 " + marginX + "px";
                     break;
 
                 case PropertyType.Alignment:
@@ -347,13 +347,13 @@ namespace Project_Live.Classes.Overlay_Controller
                     switch (s)
                     {
                         case "left":
-                            isSet = "float: " + s.ToLower();
+                            style = "float: " + s.ToLower();
                             break;
                         case "middle":
-                            isSet = "margin: 0 auto";
+                            style = "margin: 0 auto";
                             break;
                         case "right":
-                            isSet = "float: " + s.ToLower();
+                            style = "float: " + s.ToLower();
                             break;
                         default:
                             break;
@@ -362,33 +362,33 @@ namespace Project_Live.Classes.Overlay_Controller
                 case PropertyType.Rotation:
                     // The origin is the top-left corner, and the translate shifts the element back
                     // by half its size after rotating.
-                    isSet = "transform: rotate(" + s + "deg) translate(-50%, -50%); transform-origin: 0% 0%;";
+                    style = "transform: rotate(" + s + "deg) translate(-50%, -50%); transform-origin: 0% 0%;";
                     break;
 
                 //textproperties
                 case PropertyType.FontFamily:
                     {
-                        isSet = fontFamilyStyle(s);
+                        style = fontFamilyStyle(s);
                         break;
                     }
                 case PropertyType.FontSize:
                     {
-                        isSet = fontSizeStyle(s);
+                        style = fontSizeStyle(s);
                         break;
                     }
                 case PropertyType.ForeColor:
                     {
-                        isSet = fontColorStyle(s);
+                        style = fontColorStyle(s);
                         break;
                     }
                 case PropertyType.TextAlignment:
                     {
-                        isSet = "text-align: " + s.ToLower();
+                        style = "text-align: " + s.ToLower();
                         break;
                     }
                 case PropertyType.BackgroundColor:
                     {
-                        isSet = "background-color: #" + s;
+                        style = "background-color: #" + s;
                         break;
                     }
                 case PropertyType.TextOutlineThickness:
@@ -396,20 +396,20 @@ namespace Project_Live.Classes.Overlay_Controller
                         outlineThickness = s;
                         // Outline is written only once thickness and color are both known;
                         // whichever comes last emits it.
-                        isSet = getTextOutline();
+                        style = getTextOutline();
                         break;
                     }
                 case PropertyType.TextOutlineColor:
                     {
                         outlineColor = s;
-                        isSet = getTextOutline();
+                        style = getTextOutline();
                         break;
                     }
 
             }
 
-            isSet = (isSet != "" ? isSet + ";" + newLine : "");
-            return isSet;
+            style = (style != "" ? style + ";" + newLine : "");
+            return style;
         }
 
         private string getTextOutline()
@@ -449,29 +449,29 @@ namespace Project_Live.Classes.Overlay_Controller
         /// </summary>
         public string generateAttribute(PropertyType t, String s)
         {
-            var isSet = "";
+            var attribute = "";
             switch (t)
             {
                 case PropertyType.IsFixedPosition:
                     if (s == "true")
                     {
-                        isSet = "style=\"position: absolute\"";
+                        attribute = "style=\"position: absolute\"";
                     }
                     else
                     {
-                        isSet = "style=\"position: relative\"";
+                        attribute = "style=\"position: relative\"";
                     }
                     break;
                 case PropertyType.Loop:
-                    isSet = s == "true" ? "loop" : "";
+                    attribute = s == "true" ? "loop" : "";
                     break;
                 case PropertyType.BrowserUri:
-                    isSet = "src=\"" + s + "\"";
+                    attribute = "src=\"" + s + "\"";
                     break;
 
             }
-            isSet = isSet + " ";
-            return isSet;
+            attribute = attribute + " ";
+            return attribute;
         }
     }
 }
