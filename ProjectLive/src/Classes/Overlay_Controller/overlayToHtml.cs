@@ -85,7 +85,7 @@ namespace Project_Live.Classes.Overlay_Controller
             var _style = "<head>" + newLine + tab + "<style>";
             // The page is fixed at 1920 by 1080 with overflow hidden, so positions are in pixels
             // on that canvas.
-            var _size = ".projectLiveText { vertical-align: middle; } .DONOTCHANGETHIS {position: fixed;} .projectLiveLandingImage, .projectLiveLanding {width:inherit;height:inherit;} .relativePosition{position: relative;} .centeredText{width:100%; text-align:center;} .absolutePosition{position: absolute;} .easeTransition {transition: all 0.5s ease;} body {height:1080px;width:1920px;overflow:hidden;}";
+            var _baseStyles = ".projectLiveText { vertical-align: middle; } .DONOTCHANGETHIS {position: fixed;} .projectLiveLandingImage, .projectLiveLanding {width:inherit;height:inherit;} .relativePosition{position: relative;} .centeredText{width:100%; text-align:center;} .absolutePosition{position: absolute;} .easeTransition {transition: all 0.5s ease;} body {height:1080px;width:1920px;overflow:hidden;}";
 
 
           
@@ -242,7 +242,7 @@ namespace Project_Live.Classes.Overlay_Controller
             // address.
             var _replacedScript = script.Replace("'http://localhost:80", "'" + globalFields.getServerIP());
             _body = _body + "</body>";
-            _style = _style + _size + "</style>" + " <script type=\"text/javascript\" charset=\"UTF - 8\">" + _replacedScript + "</script>";
+            _style = _style + _baseStyles + "</style>" + " <script type=\"text/javascript\" charset=\"UTF - 8\">" + _replacedScript + "</script>";
             _html = _html + _style + newLine + _body + "</html>";
 
             
@@ -263,8 +263,8 @@ namespace Project_Live.Classes.Overlay_Controller
         /// </summary>
         public attrCss generateStylesAttr(string elementName, ElemType elementType, elementModel element, int index, bool isSelected)
         {
-            int tempIndex = 1000 - index;
-            var _style = "#" + elementName + "{" + newLine + tab + "z-index: " + tempIndex + ";" + newLine + tab;
+            int zIndex = 1000 - index;
+            var _style = "#" + elementName + "{" + newLine + tab + "z-index: " + zIndex + ";" + newLine + tab;
 
             elementHelper elementHelper = new elementHelper();
 
