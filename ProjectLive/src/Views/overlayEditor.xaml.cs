@@ -221,7 +221,6 @@ namespace Project_Live.Views
         /// <param name="e">EventArgs.</param>
         private void BrowserSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            ChromiumWebBrowser sentBrowser = (ChromiumWebBrowser)sender;
 
 
         }
@@ -372,10 +371,9 @@ namespace Project_Live.Views
             {
                 // Sent in the same "name,sizeX,sizeY,path" layout as a new overlay.
                 string overlayDialogString = overlayDialog.name + "," + overlayDialog.sizeX.ToString() + "," + overlayDialog.sizeY.ToString() + "," + overlayDialog.filePath;
-                overlayViewModel overlayVM2 = DataContext as overlayViewModel;
-                if (overlayVM2.ModifyOverlayCommand.CanExecute(overlayDialogString))
+                if (overlayVM.ModifyOverlayCommand.CanExecute(overlayDialogString))
                 {
-                    overlayVM2.ModifyOverlayCommand.Execute(overlayDialogString);
+                    overlayVM.ModifyOverlayCommand.Execute(overlayDialogString);
                 }
             }
         }
@@ -548,8 +546,7 @@ namespace Project_Live.Views
             transformBox senderBox = (transformBox)sender;
             if (Mouse.LeftButton == MouseButtonState.Pressed && senderBox.isSelected && !senderBox.isMouseOverHandle && senderBox.IsMouseCaptured)
             {
-                Canvas clickCanvas = TransformAdorners;
-                Point mousePosition = e.GetPosition(clickCanvas);
+                Point mousePosition = e.GetPosition(TransformAdorners);
                 double newPositionX = Math.Round(mousePosition.X - initialPoint.X + (senderBox.Width / 2));
                 double newPositionY = Math.Round(mousePosition.Y - initialPoint.Y + (senderBox.Height / 2));
 

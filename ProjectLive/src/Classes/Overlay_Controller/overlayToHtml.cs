@@ -268,12 +268,11 @@ namespace Project_Live.Classes.Overlay_Controller
 
             elementHelper elementHelper = new elementHelper();
 
-            var list = element.properties;
             String stylesTemp = "";
             String attributesTemp = "";
             outlineThickness = "";
             outlineColor = "";
-            foreach (var item in list)
+            foreach (var item in element.properties)
             {
                 var _propertyStyle = "";
                 var _propertyAttr = "";
