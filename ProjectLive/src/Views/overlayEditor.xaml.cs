@@ -539,8 +539,8 @@ namespace Project_Live.Views
             CompleteTransformation();
         }
 
-        bool _isX = false;
-        bool _isY = false;
+        bool _lockedToX = false;
+        bool _lockedToY = false;
         private void MoveBox(object sender, MouseEventArgs e)
         {
             transformBox senderBox = (transformBox)sender;
@@ -564,16 +564,16 @@ namespace Project_Live.Views
                     // CompleteTransformation clears the flags. X needs a lead of more than 10
                     // units, and a tie goes to Y. If X leads by 1 to 10 units, neither branch runs
                     // and the box stays put; for example, 8 across and 3 down moves nothing.
-                    if ((xTraveled > yTraveled + 10 || _isX) && !_isY)
+                    if ((xTraveled > yTraveled + 10 || _lockedToX) && !_lockedToY)
                     {
                         senderBox.transformPositionX = xTransform;
-                        _isX = true;
-                        _isY = false;
+                        _lockedToX = true;
+                        _lockedToY = false;
                     }
-                    else if (((xTraveled <= yTraveled) || _isY) && !_isX)
+                    else if (((xTraveled <= yTraveled) || _lockedToY) && !_lockedToX)
                     {
-                        _isY = true;
-                        _isX = false;
+                        _lockedToY = true;
+                        _lockedToX = false;
                         senderBox.transformPositionY = yTransform;
                     }
                 }
@@ -606,8 +606,8 @@ namespace Project_Live.Views
         /// </summary>
         private void CompleteTransformation()
         {
-            _isX = false;
-            _isY = false;
+            _lockedToX = false;
+            _lockedToY = false;
             elementPosition pos = new elementPosition(selectedBox.transformPositionX, selectedBox.transformPositionY);
             elementSize size = new elementSize(selectedBox.transformWidth, selectedBox.transformHeight);
             angle theta = new angle(selectedBox.transformRotation);
