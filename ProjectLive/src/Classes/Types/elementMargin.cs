@@ -44,9 +44,9 @@ namespace Project_Live.Classes.Types
         /// Expects "x,y" with parts that fit Int16, e.g. "12,-5". A missing comma or a bad number
         /// throws before either field changes.
         /// </summary>
-        public void setFromString(string a) {
-            short xValue = Convert.ToInt16(a.Substring(0,a.IndexOf(',')));
-            short yValue = Convert.ToInt16(a.Substring(a.IndexOf(',')+1));
+        public void setFromString(string text) {
+            short xValue = Convert.ToInt16(text.Substring(0,text.IndexOf(',')));
+            short yValue = Convert.ToInt16(text.Substring(text.IndexOf(',')+1));
             this.x = xValue;
             this.y = yValue;
         }

@@ -42,19 +42,19 @@ namespace Project_Live.Classes.Types
         /// instead of throwing. A missing comma still throws, because Substring runs outside the
         /// try.
         /// </summary>
-        public void setFromString(string a) {
-            int tx;
-            int ty;
-            string xText = a.Substring(0,a.IndexOf(','));
-            string yText = a.Substring(a.IndexOf(',')+1);
+        public void setFromString(string text) {
+            int xValue;
+            int yValue;
+            string xText = text.Substring(0,text.IndexOf(','));
+            string yText = text.Substring(text.IndexOf(',')+1);
             try {
-                 tx = Convert.ToInt16(xText);
-                 ty = Convert.ToInt16(yText);
+                 xValue = Convert.ToInt16(xText);
+                 yValue = Convert.ToInt16(yText);
             } catch (Exception) {
                 return;
             }
-            this.x = tx;
-            this.y = ty;
+            this.x = xValue;
+            this.y = yValue;
         }
     }
 }

@@ -39,9 +39,9 @@ namespace Project_Live.Classes.Types
         /// Parses "x,y" with parts that fit Int16, e.g. "300,200". A missing comma or a bad number
         /// throws and leaves the size unchanged.
         /// </summary>
-        public void setFromString(string a) {
-            short xValue = Convert.ToInt16(a.Substring(0,a.IndexOf(',')));
-            short yValue = Convert.ToInt16(a.Substring(a.IndexOf(',')+1));
+        public void setFromString(string text) {
+            short xValue = Convert.ToInt16(text.Substring(0,text.IndexOf(',')));
+            short yValue = Convert.ToInt16(text.Substring(text.IndexOf(',')+1));
             this.x = xValue;
             this.y = yValue;
         }
