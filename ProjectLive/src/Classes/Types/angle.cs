@@ -25,7 +25,7 @@ namespace Project_Live.Classes.Types
         /// <summary>
         /// Fraction of a full turn, not a percent: 180 degrees or pi radians give 0.5.
         /// </summary>
-        public double getRevolutionPercent()
+        public double getRevolutionFraction()
         {
             double perc = 0;
             switch (type)
