@@ -336,7 +336,7 @@ namespace Project_Live.Views
 				case PropertyType.TextOutlineThickness:
 					// Section header: a column-less Grid holding a larger title, added above the
 					// Thickness row.
-					Grid outLineTitle = new Grid();
+					Grid gridTextOutlineTitle = new Grid();
 					TextBlock outlineThicknessTitle = new TextBlock
 					{
 						Text = "Text Outline",
@@ -345,10 +345,10 @@ namespace Project_Live.Views
 						VerticalAlignment = VerticalAlignment.Center,
 						FontFamily = (FontFamily)FindResource("SourceSansSemiBold")
 				};
-					outLineTitle.Children.Add(outlineThicknessTitle);
+					gridTextOutlineTitle.Children.Add(outlineThicknessTitle);
 
 					Grid thickNessGrid = PublicGrid;
-					TextBlock outlineTitle = new TextBlock
+					TextBlock thicknessTitle = new TextBlock
 					{
 						Text = "Thickness"
 					};
@@ -368,12 +368,12 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					thickNessGrid.Children.Add(outlineTitle);
-					Grid.SetColumn(outlineTitle, 0);
+					thickNessGrid.Children.Add(thicknessTitle);
+					Grid.SetColumn(thicknessTitle, 0);
 					thickNessGrid.Children.Add(thicknessSelector);
 					Grid.SetColumn(thicknessSelector, 1);
 
-					PropertyStackPanel.Children.Add(outLineTitle);
+					PropertyStackPanel.Children.Add(gridTextOutlineTitle);
 					PropertyStackPanel.Children.Add(thickNessGrid);
 					break;
 
@@ -442,7 +442,7 @@ namespace Project_Live.Views
 					Grid gridLocalText = PublicGrid;
 					// Column 0 stays 85 wide even with an empty label, so the switch lines up with
 					// the controls in the other rows.
-					TextBlock localTextSizeTitle = new TextBlock {Text = ""};
+					TextBlock localTextTitle = new TextBlock {Text = ""};
 					toggleSwitch localTextSwitch = new toggleSwitch();
 					localTextSwitch.toggleBoxText = "Custom Text";
 					localTextSwitch.SetBinding(toggleSwitch.IsToggledProperty,
@@ -451,8 +451,8 @@ namespace Project_Live.Views
 							Mode = BindingMode.TwoWay
 						});
                     localTextSwitch.Margin = new Thickness( _leftMargin, 4, 20, 4);
-					gridLocalText.Children.Add(localTextSizeTitle);
-					Grid.SetColumn(localTextSizeTitle, 0);
+					gridLocalText.Children.Add(localTextTitle);
+					Grid.SetColumn(localTextTitle, 0);
 					gridLocalText.Children.Add(localTextSwitch);
 					Grid.SetColumn(localTextSwitch, 1);
 					PropertyStackPanel.Children.Add(gridTextDataTitle);
