@@ -347,7 +347,7 @@ namespace Project_Live.Views
 				};
 					gridTextOutlineTitle.Children.Add(outlineThicknessTitle);
 
-					Grid thickNessGrid = PublicGrid;
+					Grid thicknessGrid = PublicGrid;
 					TextBlock thicknessTitle = new TextBlock
 					{
 						Text = "Thickness"
@@ -368,13 +368,13 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					thickNessGrid.Children.Add(thicknessTitle);
+					thicknessGrid.Children.Add(thicknessTitle);
 					Grid.SetColumn(thicknessTitle, 0);
-					thickNessGrid.Children.Add(thicknessSelector);
+					thicknessGrid.Children.Add(thicknessSelector);
 					Grid.SetColumn(thicknessSelector, 1);
 
 					PropertyStackPanel.Children.Add(gridTextOutlineTitle);
-					PropertyStackPanel.Children.Add(thickNessGrid);
+					PropertyStackPanel.Children.Add(thicknessGrid);
 					break;
 
 				case PropertyType.TextOutlineColor:
