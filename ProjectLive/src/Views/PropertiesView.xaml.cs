@@ -336,7 +336,7 @@ namespace Project_Live.Views
 				case PropertyType.TextOutlineThickness:
 					// Section header: a column-less Grid holding a larger title, added above the
 					// Thickness row.
-					Grid outLineTitle = new Grid();
+					Grid gridTextOutlineTitle = new Grid();
 					TextBlock outlineThicknessTitle = new TextBlock
 					{
 						Text = "Text Outline",
@@ -345,10 +345,10 @@ namespace Project_Live.Views
 						VerticalAlignment = VerticalAlignment.Center,
 						FontFamily = (FontFamily)FindResource("SourceSansSemiBold")
 				};
-					outLineTitle.Children.Add(outlineThicknessTitle);
+					gridTextOutlineTitle.Children.Add(outlineThicknessTitle);
 
-					Grid thickNessGrid = PublicGrid;
-					TextBlock outlineTitle = new TextBlock
+					Grid thicknessGrid = PublicGrid;
+					TextBlock thicknessTitle = new TextBlock
 					{
 						Text = "Thickness"
 					};
@@ -368,13 +368,13 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					thickNessGrid.Children.Add(outlineTitle);
-					Grid.SetColumn(outlineTitle, 0);
-					thickNessGrid.Children.Add(thicknessSelector);
+					thicknessGrid.Children.Add(thicknessTitle);
+					Grid.SetColumn(thicknessTitle, 0);
+					thicknessGrid.Children.Add(thicknessSelector);
 					Grid.SetColumn(thicknessSelector, 1);
 
-					PropertyStackPanel.Children.Add(outLineTitle);
-					PropertyStackPanel.Children.Add(thickNessGrid);
+					PropertyStackPanel.Children.Add(gridTextOutlineTitle);
+					PropertyStackPanel.Children.Add(thicknessGrid);
 					break;
 
 				case PropertyType.TextOutlineColor:
@@ -428,7 +428,7 @@ namespace Project_Live.Views
 				case PropertyType.IsCustomText:
 					#region is local text
 
-					Grid gridName = new Grid();
+					Grid gridTextDataTitle = new Grid();
 					TextBlock textLocalTextTitle = new TextBlock
 					{
 						Text = "Text Data",
@@ -437,12 +437,12 @@ namespace Project_Live.Views
 						VerticalAlignment = VerticalAlignment.Center,
 						FontFamily = (FontFamily)FindResource("SourceSansSemiBold")
 					};
-					gridName.Children.Add(textLocalTextTitle);
+					gridTextDataTitle.Children.Add(textLocalTextTitle);
 
 					Grid gridLocalText = PublicGrid;
 					// Column 0 stays 85 wide even with an empty label, so the switch lines up with
 					// the controls in the other rows.
-					TextBlock localTextSizeTitle = new TextBlock {Text = ""};
+					TextBlock localTextTitle = new TextBlock {Text = ""};
 					toggleSwitch localTextSwitch = new toggleSwitch();
 					localTextSwitch.toggleBoxText = "Custom Text";
 					localTextSwitch.SetBinding(toggleSwitch.IsToggledProperty,
@@ -451,11 +451,11 @@ namespace Project_Live.Views
 							Mode = BindingMode.TwoWay
 						});
                     localTextSwitch.Margin = new Thickness( _leftMargin, 4, 20, 4);
-					gridLocalText.Children.Add(localTextSizeTitle);
-					Grid.SetColumn(localTextSizeTitle, 0);
+					gridLocalText.Children.Add(localTextTitle);
+					Grid.SetColumn(localTextTitle, 0);
 					gridLocalText.Children.Add(localTextSwitch);
 					Grid.SetColumn(localTextSwitch, 1);
-					PropertyStackPanel.Children.Add(gridName);
+					PropertyStackPanel.Children.Add(gridTextDataTitle);
 					PropertyStackPanel.Children.Add(gridLocalText);
 					break;
 				#endregion
@@ -648,9 +648,9 @@ namespace Project_Live.Views
 					Grid gridDuration = PublicGrid;
 					// PublicGrid plus a third, 100-wide column for the "sec" label. The selector's
 					// right margin is 0 so the label sits right next to it.
-					ColumnDefinition columnDefinitionBackgroundSelectorTitle3 = new ColumnDefinition();
-					columnDefinitionBackgroundSelectorTitle3.Width = new GridLength(100);
-					gridDuration.ColumnDefinitions.Add(columnDefinitionBackgroundSelectorTitle3);
+					ColumnDefinition durationSecondsColumn = new ColumnDefinition();
+					durationSecondsColumn.Width = new GridLength(100);
+					gridDuration.ColumnDefinitions.Add(durationSecondsColumn);
 
 					TextBlock durationTitle = new TextBlock();
 					durationTitle.Text = "Duration";
@@ -736,8 +736,8 @@ namespace Project_Live.Views
 					#region bar color
 
 					Grid gridBarColor = CustomGrid(100);
-					TextBlock backgroundTitle2 = new TextBlock();
-					backgroundTitle2.Text = "Bar Color";
+					TextBlock barColorTitle = new TextBlock();
+					barColorTitle.Text = "Bar Color";
 					colorSelectionTextbox barColorPick = new colorSelectionTextbox();
                     barColorPick.Height = 28;
                     barColorPick.Margin = new Thickness( _leftMargin, 4, 20, 4);
@@ -747,8 +747,8 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					gridBarColor.Children.Add(backgroundTitle2);
-					Grid.SetColumn(backgroundTitle2, 0);
+					gridBarColor.Children.Add(barColorTitle);
+					Grid.SetColumn(barColorTitle, 0);
 					gridBarColor.Children.Add(barColorPick);
 					Grid.SetColumn(barColorPick, 1);
 					PropertyStackPanel.Children.Add(gridBarColor);
@@ -921,7 +921,7 @@ namespace Project_Live.Views
 
 				case PropertyType.TopTextTopMargin:
 					#region top text top margin
-					Grid gaga = CustomGrid(100);
+					Grid gridTopTextTopMargin = CustomGrid(100);
 					TextBlock TopMarginTitle2 = new TextBlock();
 					TopMarginTitle2.Text = "Top Margin";
 					numericUpDown topTextTopMarginSelector = new numericUpDown();
@@ -938,36 +938,36 @@ namespace Project_Live.Views
 						Mode = BindingMode.TwoWay
 					});
 
-					gaga.Children.Add(TopMarginTitle2);
+					gridTopTextTopMargin.Children.Add(TopMarginTitle2);
 					Grid.SetColumn(TopMarginTitle2, 0);
-					gaga.Children.Add(topTextTopMarginSelector);
+					gridTopTextTopMargin.Children.Add(topTextTopMarginSelector);
 					Grid.SetColumn(topTextTopMarginSelector, 1);
-					PropertyStackPanel.Children.Add(gaga);
+					PropertyStackPanel.Children.Add(gridTopTextTopMargin);
 					break;
 				#endregion
 
 				case PropertyType.LandingRateTopMargin:
 					#region landing rate top margin
-					Grid gii = CustomGrid(100);
+					Grid gridLandingRateTopMargin = CustomGrid(100);
 					TextBlock LRTopMarginTitle2 = new TextBlock();
 					LRTopMarginTitle2.Text = "Top Margin";
-					numericUpDown topTextLandingRateTopMarginSelector = new numericUpDown();
-					topTextLandingRateTopMarginSelector.Height = 28;
-					topTextLandingRateTopMarginSelector.Margin = new Thickness( _leftMargin, 4, 20, 4);
-					topTextLandingRateTopMarginSelector.valueType = numericUpDown.numberValueType.Percentage;
-					topTextLandingRateTopMarginSelector.minValue = -1;
-					topTextLandingRateTopMarginSelector.maxValue = 1;
-					topTextLandingRateTopMarginSelector.SetBinding(numericUpDown.CurrentValueProperty, new Binding("currentLandingRateTopMargin")
+					numericUpDown landingRateTopMarginSelector = new numericUpDown();
+					landingRateTopMarginSelector.Height = 28;
+					landingRateTopMarginSelector.Margin = new Thickness( _leftMargin, 4, 20, 4);
+					landingRateTopMarginSelector.valueType = numericUpDown.numberValueType.Percentage;
+					landingRateTopMarginSelector.minValue = -1;
+					landingRateTopMarginSelector.maxValue = 1;
+					landingRateTopMarginSelector.SetBinding(numericUpDown.CurrentValueProperty, new Binding("currentLandingRateTopMargin")
 					{
 						UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
 						Mode = BindingMode.TwoWay
 					});
 
-					gii.Children.Add(LRTopMarginTitle2);
+					gridLandingRateTopMargin.Children.Add(LRTopMarginTitle2);
 					Grid.SetColumn(LRTopMarginTitle2, 0);
-					gii.Children.Add(topTextLandingRateTopMarginSelector);
-					Grid.SetColumn(topTextLandingRateTopMarginSelector, 1);
-					PropertyStackPanel.Children.Add(gii);
+					gridLandingRateTopMargin.Children.Add(landingRateTopMarginSelector);
+					Grid.SetColumn(landingRateTopMarginSelector, 1);
+					PropertyStackPanel.Children.Add(gridLandingRateTopMargin);
 					break;
 				#endregion
 
@@ -995,11 +995,11 @@ namespace Project_Live.Views
 			bool? result = pathFileDialog.ShowDialog();
 			if (result == true)
 			{
-				overlayViewModel vv = OverlayEditor._overlayViewModel;
+				overlayViewModel overlayVM = OverlayEditor._overlayViewModel;
 				// The path is stored before the image is read. A file GDI+ cannot open, such as an
 				// SVG the filter offers, still becomes the element's path while its size and
 				// position stay as they were.
-				vv.currentPath = pathFileDialog.FileName;
+				overlayVM.currentPath = pathFileDialog.FileName;
 
 				//images and default sizes
 				try
@@ -1011,7 +1011,7 @@ namespace Project_Live.Views
 					// leaves this handler.
 					using (System.Drawing.Image img = System.Drawing.Image.FromFile(pathFileDialog.FileName))
 					{
-						vv.currentSize = new elementSize(img.Width, img.Height);
+						overlayVM.currentSize = new elementSize(img.Width, img.Height);
 
 						// Position is set to half the image size using integer division. A 1920 x
 						// 1080 image gives X 960 and Y 540, and an image 801 wide gives X 400.

@@ -221,7 +221,6 @@ namespace Project_Live.Views
         /// <param name="e">EventArgs.</param>
         private void BrowserSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            ChromiumWebBrowser sentBrowser = (ChromiumWebBrowser)sender;
 
 
         }
@@ -372,10 +371,9 @@ namespace Project_Live.Views
             {
                 // Sent in the same "name,sizeX,sizeY,path" layout as a new overlay.
                 string overlayDialogString = overlayDialog.name + "," + overlayDialog.sizeX.ToString() + "," + overlayDialog.sizeY.ToString() + "," + overlayDialog.filePath;
-                overlayViewModel overlayVM2 = DataContext as overlayViewModel;
-                if (overlayVM2.ModifyOverlayCommand.CanExecute(overlayDialogString))
+                if (overlayVM.ModifyOverlayCommand.CanExecute(overlayDialogString))
                 {
-                    overlayVM2.ModifyOverlayCommand.Execute(overlayDialogString);
+                    overlayVM.ModifyOverlayCommand.Execute(overlayDialogString);
                 }
             }
         }
@@ -541,15 +539,14 @@ namespace Project_Live.Views
             CompleteTransformation();
         }
 
-        bool _isX = false;
-        bool _isY = false;
+        bool _lockedToX = false;
+        bool _lockedToY = false;
         private void MoveBox(object sender, MouseEventArgs e)
         {
             transformBox senderBox = (transformBox)sender;
             if (Mouse.LeftButton == MouseButtonState.Pressed && senderBox.isSelected && !senderBox.isMouseOverHandle && senderBox.IsMouseCaptured)
             {
-                Canvas clickCanvas = TransformAdorners;
-                Point mousePosition = e.GetPosition(clickCanvas);
+                Point mousePosition = e.GetPosition(TransformAdorners);
                 double newPositionX = Math.Round(mousePosition.X - initialPoint.X + (senderBox.Width / 2));
                 double newPositionY = Math.Round(mousePosition.Y - initialPoint.Y + (senderBox.Height / 2));
 
@@ -567,16 +564,16 @@ namespace Project_Live.Views
                     // CompleteTransformation clears the flags. X needs a lead of more than 10
                     // units, and a tie goes to Y. If X leads by 1 to 10 units, neither branch runs
                     // and the box stays put; for example, 8 across and 3 down moves nothing.
-                    if ((xTraveled > yTraveled + 10 || _isX) && !_isY)
+                    if ((xTraveled > yTraveled + 10 || _lockedToX) && !_lockedToY)
                     {
                         senderBox.transformPositionX = xTransform;
-                        _isX = true;
-                        _isY = false;
+                        _lockedToX = true;
+                        _lockedToY = false;
                     }
-                    else if (((xTraveled <= yTraveled) || _isY) && !_isX)
+                    else if (((xTraveled <= yTraveled) || _lockedToY) && !_lockedToX)
                     {
-                        _isY = true;
-                        _isX = false;
+                        _lockedToY = true;
+                        _lockedToX = false;
                         senderBox.transformPositionY = yTransform;
                     }
                 }
@@ -609,8 +606,8 @@ namespace Project_Live.Views
         /// </summary>
         private void CompleteTransformation()
         {
-            _isX = false;
-            _isY = false;
+            _lockedToX = false;
+            _lockedToY = false;
             elementPosition pos = new elementPosition(selectedBox.transformPositionX, selectedBox.transformPositionY);
             elementSize size = new elementSize(selectedBox.transformWidth, selectedBox.transformHeight);
             angle theta = new angle(selectedBox.transformRotation);

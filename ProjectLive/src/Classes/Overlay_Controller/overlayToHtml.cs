@@ -85,7 +85,7 @@ namespace Project_Live.Classes.Overlay_Controller
             var _style = "<head>" + newLine + tab + "<style>";
             // The page is fixed at 1920 by 1080 with overflow hidden, so positions are in pixels
             // on that canvas.
-            var _size = ".projectLiveText { vertical-align: middle; } .DONOTCHANGETHIS {position: fixed;} .projectLiveLandingImage, .projectLiveLanding {width:inherit;height:inherit;} .relativePosition{position: relative;} .centeredText{width:100%; text-align:center;} .absolutePosition{position: absolute;} .easeTransition {transition: all 0.5s ease;} body {height:1080px;width:1920px;overflow:hidden;}";
+            var _baseStyles = ".projectLiveText { vertical-align: middle; } .DONOTCHANGETHIS {position: fixed;} .projectLiveLandingImage, .projectLiveLanding {width:inherit;height:inherit;} .relativePosition{position: relative;} .centeredText{width:100%; text-align:center;} .absolutePosition{position: absolute;} .easeTransition {transition: all 0.5s ease;} body {height:1080px;width:1920px;overflow:hidden;}";
 
 
           
@@ -242,7 +242,7 @@ namespace Project_Live.Classes.Overlay_Controller
             // address.
             var _replacedScript = script.Replace("'http://localhost:80", "'" + globalFields.getServerIP());
             _body = _body + "</body>";
-            _style = _style + _size + "</style>" + " <script type=\"text/javascript\" charset=\"UTF - 8\">" + _replacedScript + "</script>";
+            _style = _style + _baseStyles + "</style>" + " <script type=\"text/javascript\" charset=\"UTF - 8\">" + _replacedScript + "</script>";
             _html = _html + _style + newLine + _body + "</html>";
 
             
@@ -263,47 +263,46 @@ namespace Project_Live.Classes.Overlay_Controller
         /// </summary>
         public attrCss generateStylesAttr(string elementName, ElemType elementType, elementModel element, int index, bool isSelected)
         {
-            int tempIndex = 1000 - index;
-            var _style = "#" + elementName + "{" + newLine + tab + "z-index: " + tempIndex + ";" + newLine + tab;
+            int zIndex = 1000 - index;
+            var _style = "#" + elementName + "{" + newLine + tab + "z-index: " + zIndex + ";" + newLine + tab;
 
             elementHelper elementHelper = new elementHelper();
 
-            var list = element.properties;
             String stylesTemp = "";
             String attributesTemp = "";
             outlineThickness = "";
             outlineColor = "";
-            foreach (var item in list)
+            foreach (var item in element.properties)
             {
-                var _isSetStyle = "";
-                var _isSetAttr = "";
+                var _propertyStyle = "";
+                var _propertyAttr = "";
                 var _propertyType = item.PropertyType;
                 var _propertyValue = item.PropertyValue;
                 // Each property goes either into the element's CSS rule or into its tag as an
                 // attribute, never both.
                 if (elementHelper.isSetCss(_propertyType))
                 {
-                    _isSetStyle = generateStyle(_propertyType, _propertyValue);
-                    stylesTemp = stylesTemp + _isSetStyle;
+                    _propertyStyle = generateStyle(_propertyType, _propertyValue);
+                    stylesTemp = stylesTemp + _propertyStyle;
                 }
                 else
                 { 
-                    _isSetAttr = generateAttribute(_propertyType, _propertyValue);
-                    attributesTemp = attributesTemp + _isSetAttr;
+                    _propertyAttr = generateAttribute(_propertyType, _propertyValue);
+                    attributesTemp = attributesTemp + _propertyAttr;
                 }
             }
             _style = _style + stylesTemp + newLine + "}";
 
-            var isSetList = new attrCss();
-            isSetList.Styles = _style;
-            isSetList.Attributes = attributesTemp;
+            var result = new attrCss();
+            result.Styles = _style;
+            result.Attributes = attributesTemp;
 
-            return isSetList;
+            return result;
         }
 
         public string generateStyle(PropertyType t, String s)
         {
-            var isSet = "";
+            var style = "";
             if (String.IsNullOrEmpty(s))
             {
                 // Empty values produce no declaration at all.
@@ -316,29 +315,29 @@ namespace Project_Live.Classes.Overlay_Controller
                         return "";
                     }
                 case PropertyType.Opacity:
-                    isSet = "opacity: " + s;
+                    style = "opacity: " + s;
                     break;
 
                 case PropertyType.Position:
-                    coordHelper temChelper = new coordHelper();
-                    var posX = temChelper.getPosX(s);
-                    var posY = temChelper.getPosY(s);
-                    isSet = "left: " + posX + "px; top: " + posY + "px";
+                    coordHelper positionHelper = new coordHelper();
+                    var posX = positionHelper.getPosX(s);
+                    var posY = positionHelper.getPosY(s);
+                    style = "left: " + posX + "px; top: " + posY + "px";
                     break;
 
                 case PropertyType.Size:
-                    coordHelper tempSChelper = new coordHelper();
-                    var sizeX = tempSChelper.getPosX(s);
-                    var sizeY = tempSChelper.getPosY(s);
-                    isSet = "width: " + sizeX + "px; height: " + sizeY + "px";
+                    coordHelper sizeHelper = new coordHelper();
+                    var sizeX = sizeHelper.getPosX(s);
+                    var sizeY = sizeHelper.getPosY(s);
+                    style = "width: " + sizeX + "px; height: " + sizeY + "px";
                     break;
 
                 case PropertyType.Margin:
-                    coordHelper tempMargChelper = new coordHelper();
-                    var marginX = tempMargChelper.getPosX(s);
-                    var marginY = tempMargChelper.getPosY(s);
+                    coordHelper marginHelper = new coordHelper();
+                    var marginX = marginHelper.getPosX(s);
+                    var marginY = marginHelper.getPosY(s);
                     // Y comes first because CSS margin shorthand is top, right, bottom, left.
-                    isSet = "margin: " + marginY + "px 0 0 " + marginX + "px";
+                    style = "margin: " + marginY + "px 0 0 " + marginX + "px";
                     break;
 
                 case PropertyType.Alignment:
@@ -347,13 +346,13 @@ namespace Project_Live.Classes.Overlay_Controller
                     switch (s)
                     {
                         case "left":
-                            isSet = "float: " + s.ToLower();
+                            style = "float: " + s.ToLower();
                             break;
                         case "middle":
-                            isSet = "margin: 0 auto";
+                            style = "margin: 0 auto";
                             break;
                         case "right":
-                            isSet = "float: " + s.ToLower();
+                            style = "float: " + s.ToLower();
                             break;
                         default:
                             break;
@@ -362,33 +361,33 @@ namespace Project_Live.Classes.Overlay_Controller
                 case PropertyType.Rotation:
                     // The origin is the top-left corner, and the translate shifts the element back
                     // by half its size after rotating.
-                    isSet = "transform: rotate(" + s + "deg) translate(-50%, -50%); transform-origin: 0% 0%;";
+                    style = "transform: rotate(" + s + "deg) translate(-50%, -50%); transform-origin: 0% 0%;";
                     break;
 
                 //textproperties
                 case PropertyType.FontFamily:
                     {
-                        isSet = fontFamilyStyle(s);
+                        style = fontFamilyStyle(s);
                         break;
                     }
                 case PropertyType.FontSize:
                     {
-                        isSet = fontSizeStyle(s);
+                        style = fontSizeStyle(s);
                         break;
                     }
                 case PropertyType.ForeColor:
                     {
-                        isSet = fontColorStyle(s);
+                        style = fontColorStyle(s);
                         break;
                     }
                 case PropertyType.TextAlignment:
                     {
-                        isSet = "text-align: " + s.ToLower();
+                        style = "text-align: " + s.ToLower();
                         break;
                     }
                 case PropertyType.BackgroundColor:
                     {
-                        isSet = "background-color: #" + s;
+                        style = "background-color: #" + s;
                         break;
                     }
                 case PropertyType.TextOutlineThickness:
@@ -396,20 +395,20 @@ namespace Project_Live.Classes.Overlay_Controller
                         outlineThickness = s;
                         // Outline is written only once thickness and color are both known;
                         // whichever comes last emits it.
-                        isSet = getTextOutline();
+                        style = getTextOutline();
                         break;
                     }
                 case PropertyType.TextOutlineColor:
                     {
                         outlineColor = s;
-                        isSet = getTextOutline();
+                        style = getTextOutline();
                         break;
                     }
 
             }
 
-            isSet = (isSet != "" ? isSet + ";" + newLine : "");
-            return isSet;
+            style = (style != "" ? style + ";" + newLine : "");
+            return style;
         }
 
         private string getTextOutline()
@@ -449,29 +448,29 @@ namespace Project_Live.Classes.Overlay_Controller
         /// </summary>
         public string generateAttribute(PropertyType t, String s)
         {
-            var isSet = "";
+            var attribute = "";
             switch (t)
             {
                 case PropertyType.IsFixedPosition:
                     if (s == "true")
                     {
-                        isSet = "style=\"position: absolute\"";
+                        attribute = "style=\"position: absolute\"";
                     }
                     else
                     {
-                        isSet = "style=\"position: relative\"";
+                        attribute = "style=\"position: relative\"";
                     }
                     break;
                 case PropertyType.Loop:
-                    isSet = s == "true" ? "loop" : "";
+                    attribute = s == "true" ? "loop" : "";
                     break;
                 case PropertyType.BrowserUri:
-                    isSet = "src=\"" + s + "\"";
+                    attribute = "src=\"" + s + "\"";
                     break;
 
             }
-            isSet = isSet + " ";
-            return isSet;
+            attribute = attribute + " ";
+            return attribute;
         }
     }
 }
