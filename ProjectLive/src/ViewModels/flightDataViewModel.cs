@@ -71,10 +71,10 @@ namespace Project_Live.ViewModels
         private string sharedArr = "";
         private string sharedCallsign = "";
         private string flyChronoActive = "false";
-        private string _sharedDep = "";
-        private string _sharedArr = "";
-        private string _sharedCallsign = "";
-        private string _flyChronoActive = "false";
+        private string prevSharedDep = "";
+        private string prevSharedArr = "";
+        private string prevSharedCallsign = "";
+        private string prevFlyChronoActive = "false";
         private RelayCommand _getFlightDataCommand;
         private RelayCommand _updateAirportsCommand;
         private bool _canExecute = true;
@@ -820,14 +820,14 @@ namespace Project_Live.ViewModels
                 // tick, so each change made by the other tool is taken once and not on every tick.
                 // Empty and "----" departure or arrival values are ignored, but a change of
                 // callsign alone is enough.
-                if ((sharedDep != _sharedDep && sharedDep != "" && sharedDep != "----") || (sharedArr != _sharedArr && sharedArr != "" && sharedArr != "----") || sharedCallsign != _sharedCallsign)
+                if ((sharedDep != prevSharedDep && sharedDep != "" && sharedDep != "----") || (sharedArr != prevSharedArr && sharedArr != "" && sharedArr != "----") || sharedCallsign != prevSharedCallsign)
                 {
                     setFlightFromSharedData();
                 }
-                _sharedDep = sharedDep;
-                _sharedArr = sharedArr;
-                _sharedCallsign = sharedCallsign;
-                _flyChronoActive = flyChronoActive;
+                prevSharedDep = sharedDep;
+                prevSharedArr = sharedArr;
+                prevSharedCallsign = sharedCallsign;
+                prevFlyChronoActive = flyChronoActive;
             }
         }
 
