@@ -93,9 +93,9 @@ namespace Project_Live.ViewModels
                 string ixmeRixPath = AppDomain.CurrentDomain.BaseDirectory; 
                 // Both the native SimConnect.dll and the managed assembly must be in the
                 // application folder.
-                bool PMDGHasInterface = File.Exists(ixmeRixPath + "Microsoft.FlightSimulator.SimConnect.dll");
+                bool ManagedHasInterface = File.Exists(ixmeRixPath + "Microsoft.FlightSimulator.SimConnect.dll");
                 bool MSFSHasInterface = File.Exists(ixmeRixPath + "SimConnect.dll");
-                return PMDGHasInterface && MSFSHasInterface;
+                return ManagedHasInterface && MSFSHasInterface;
             }
         }
 
@@ -111,13 +111,13 @@ namespace Project_Live.ViewModels
             // and the managed one under lib\managed.
             string MSFSInterfacePath = SDKDirectory + "\\lib\\";
             string MSFSInterfaceFilePath = MSFSInterfacePath + "SimConnect.dll";
-            string PMDGInterfaceFilePath = MSFSInterfacePath + "managed\\Microsoft.FlightSimulator.SimConnect.dll";
+            string ManagedInterfaceFilePath = MSFSInterfacePath + "managed\\Microsoft.FlightSimulator.SimConnect.dll";
 
             // File.Copy does not overwrite, so if either file already exists in the application
             // folder that copy fails and this returns false.
             bool MSFSCopy = copyFile(MSFSInterfaceFilePath, ixmeRixPath);
-            bool PMDGCopy = copyFile(PMDGInterfaceFilePath, ixmeRixPath);
-            if (!MSFSCopy || !PMDGCopy)
+            bool ManagedCopy = copyFile(ManagedInterfaceFilePath, ixmeRixPath);
+            if (!MSFSCopy || !ManagedCopy)
             {
                 return false;
             }
