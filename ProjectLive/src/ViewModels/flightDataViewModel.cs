@@ -1023,10 +1023,10 @@ namespace Project_Live.ViewModels
             // from 0 to 1. Example: 150 / 600 = 0.25, so 0.75 is returned. When dtg exceeds the
             // total the result would be negative and is clamped to 0. When departure equals
             // arrival both values are 0, 0/0 is NaN, the comparison fails and 0 is returned.
-            double percentDone = currentDist / finalDist;
-            double percentLeft = 1 - percentDone;
-            if (percentLeft >= 0)
-            { return percentLeft; }
+            double percentLeft = currentDist / finalDist;
+            double percentDone = 1 - percentLeft;
+            if (percentDone >= 0)
+            { return percentDone; }
             return 0;
         }
 
