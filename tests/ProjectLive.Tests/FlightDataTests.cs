@@ -48,7 +48,7 @@ namespace ProjectLive.Tests
             vm.preDep = "EG";
             Assert.True(vm.isValidDep);
             Assert.Equal("John F Kennedy International Airport", vm.depName);
-            Assert.Null(vm.getIcao("EG").airportName);
+            Assert.Null(vm.getAirport("EG").airportName);
         }
 
         [Theory]

@@ -1036,7 +1036,7 @@ namespace Project_Live.ViewModels
             // last lookup unchanged, so a partly typed code keeps the previous result.
             if (preDep.Length < 3)
             { return; }
-            airport ap = getIcao(preDep);
+            airport ap = getAirport(preDep);
             // A null airportName marks an identifier that is not in the database.
             if (ap.airportName == null)
             {
@@ -1055,7 +1055,7 @@ namespace Project_Live.ViewModels
         {
             if (preArr.Length < 3)
             { return; }
-            airport ap = getIcao(preArr);
+            airport ap = getAirport(preArr);
             if (ap.airportName == null)
             {
                 //set flight failed
@@ -1462,7 +1462,7 @@ namespace Project_Live.ViewModels
             }
         }
 
-        public airport getIcao(string icaoStr)
+        public airport getAirport(string icaoStr)
         {
             // Two characters or fewer are never looked up. Callers treat the empty airport's null
             // name as not found. Keys are stored upper-case, so the lookup upper-cases its input.
