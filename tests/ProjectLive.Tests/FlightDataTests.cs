@@ -91,7 +91,7 @@ namespace ProjectLive.Tests
         {
             var vm = newViewModel();
             vm.data = new flightDataModel { groundSpeed = groundSpeed };
-            vm.dtgInt = dtg;
+            vm.dtgNm = dtg;
             Assert.Equal(minutes, vm.distanceToMinutes());
         }
 

@@ -47,8 +47,8 @@ namespace Project_Live.ViewModels
         private double _flightPercentDouble;
         private string _depName;
         private string _arrName;
-        private double _distanceInt;
-        private double _dtgInt;
+        private double _distanceNm;
+        private double _dtgNm;
         private string _distance;
         private string _dtg;
         private string _flightPercent;
@@ -296,7 +296,7 @@ namespace Project_Live.ViewModels
             Settings settings = Settings.Default;
             updateTimer.Interval = settings.FlightDataInterval;
             // As in setFlight, the same airport at both ends shows the not-connected text.
-            distance = depSameAsArrival ? notConnected : (Math.Round(distanceInt).ToString() + dtgSuffix);
+            distance = depSameAsArrival ? notConnected : (Math.Round(distanceNm).ToString() + dtgSuffix);
         }
         public flightDataModel data { get; set; }
 
@@ -583,29 +583,29 @@ namespace Project_Live.ViewModels
             }
         }
 
-        public double distanceInt
+        public double distanceNm
         {
             get
             {
-                return _distanceInt;
+                return _distanceNm;
             }
             set
             {
-                _distanceInt = value;
-                OnPropertyChanged("distanceInt");
+                _distanceNm = value;
+                OnPropertyChanged("distanceNm");
             }
         }
 
-        public double dtgInt
+        public double dtgNm
         {
             get
             {
-                return _dtgInt;
+                return _dtgNm;
             }
             set
             {
-                _dtgInt = value;
-                OnPropertyChanged("dtgInt");
+                _dtgNm = value;
+                OnPropertyChanged("dtgNm");
             }
         }
 
@@ -957,9 +957,9 @@ namespace Project_Live.ViewModels
             // Distance uses the coordinates just copied, so the copies must come first. A zero
             // distance means the same airport: distance then shows the not-connected text, and
             // setData skips dtg and ETA.
-            distanceInt = getDistance(depLat, depLong, arrLat, arrLong);
-            depSameAsArrival = distanceInt == 0;
-            distance = depSameAsArrival ? notConnected : (Math.Round(distanceInt).ToString() + dtgSuffix);
+            distanceNm = getDistance(depLat, depLong, arrLat, arrLong);
+            depSameAsArrival = distanceNm == 0;
+            distance = depSameAsArrival ? notConnected : (Math.Round(distanceNm).ToString() + dtgSuffix);
             isFlightSet = true;
 
             try
@@ -1204,12 +1204,12 @@ namespace Project_Live.ViewModels
                     FlightProgressChanged?.Invoke(this, new EventArgs()); //run the excuted function from subscriber class.
                     if (!depSameAsArrival)
                     {
-                        dtgInt = getDistance(data.planeLat, data.planeLong, arrLat, arrLong);
-                        dtg = Math.Round(dtgInt).ToString() + dtgSuffix;
+                        dtgNm = getDistance(data.planeLat, data.planeLong, arrLat, arrLong);
+                        dtg = Math.Round(dtgNm).ToString() + dtgSuffix;
                     }
                     else
                     {
-                        dtgInt = 0;
+                        dtgNm = 0;
                         dtg = notConnected;
                     }
 
@@ -1256,7 +1256,7 @@ namespace Project_Live.ViewModels
                     }
                     // A dtg of 150 nm over a total of 600 nm gives 0.75, shown as "75" plus the
                     // percentage suffix.
-                    flightPercentDouble = getFlightPercent(dtgInt, distanceInt);
+                    flightPercentDouble = getFlightPercent(dtgNm, distanceNm);
                     int percent = (int)Math.Round(flightPercentDouble * 100);
                     flightPercent = percent.ToString() + percentageSuffix;
                 }
@@ -1409,7 +1409,7 @@ namespace Project_Live.ViewModels
             { return 0; }
             // Nautical miles divided by a speed in knots gives hours: 300 nm at 450 kt is 0.667 h,
             // rounded to 40 minutes.
-            double hoursRemaining = dtgInt / data.groundSpeed;
+            double hoursRemaining = dtgNm / data.groundSpeed;
             hoursRemaining *= 60;
             return (int)Math.Round(hoursRemaining);
         }

@@ -2209,8 +2209,8 @@ namespace Project_Live.Classes.Chatbot
             finalResponse = finalResponse.Replace("$(arrival)", VM.arr);
             finalResponse = finalResponse.Replace("$(arrivalname)", VM.arrName);
             finalResponse = finalResponse.Replace("$(callsign)", VM.callsign);
-            finalResponse = finalResponse.Replace("$(dtg)", ((int)VM.dtgInt).ToString());
-            finalResponse = finalResponse.Replace("$(flightdistance)", ((int)VM.distanceInt).ToString());
+            finalResponse = finalResponse.Replace("$(dtg)", ((int)VM.dtgNm).ToString());
+            finalResponse = finalResponse.Replace("$(flightdistance)", ((int)VM.distanceNm).ToString());
             finalResponse = finalResponse.Replace("$(flightpercent)", VM.flightPercent);
             finalResponse = finalResponse.Replace("$(eta)", VM.eta);
             finalResponse = finalResponse.Replace("$(ttg)", VM.ttg);
