@@ -207,19 +207,19 @@ namespace Project_Live.Classes
             while (true)
             {
 
-                var var = _httpListener.GetContext();
+                var context = _httpListener.GetContext();
                 int testLandingRateHelper = testLandingRate ? 1 : 0;
                 // Built once the request has come, so a reply carries the values as they stand
                 // now.
                 var totalString = flightData + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + customTextIds + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + customTextTexts + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + transformData + "@!!!!NEWLINEDONOTPUTTHISINTEXT!!!!@" + testLandingRateHelper;
-                var response = var.Response;
+                var response = context.Response;
                 response.Headers.Add("Access-Control-Allow-Origin", "*");
                 response.Headers.Add("Access-Control-Allow-Methods", "POST, GET");
                 var returnByteGeneral = new byte[] { };
 
                 // The leading slash is dropped and the rest lower-cased, so routes are matched
                 // without regard to case.
-                var request = var.Request.Url.PathAndQuery.Substring(1).ToLower();
+                var request = context.Request.Url.PathAndQuery.Substring(1).ToLower();
                 //selector
                 if (request.StartsWith("songrequest/data"))
                 {
@@ -227,18 +227,18 @@ namespace Project_Live.Classes
                     // semicolons.
                     returnByteGeneral = Encoding.UTF8.GetBytes(songId + ";" + songPlaying + ";" + songSkip + ";" + songVolume);
                     var chatVM = globalFields.globalChatVM;
-                    var count = var.Request.QueryString.Count;
+                    var count = context.Request.QueryString.Count;
                     if (count > 0)
                     {
                         // Query values are read by position, not name: the first "1" advances the
                         // song, the second "1" marks playback as started.
-                        if (var.Request.QueryString[0] == "1")
+                        if (context.Request.QueryString[0] == "1")
                         {
                             chatVM.nextSong();
                         }
                         if (count > 1)
                         {
-                            if (var.Request.QueryString[1] == "1")
+                            if (context.Request.QueryString[1] == "1")
                             {
                                 chatVM.isSongPlaying = true;
                                 songPlaying = 1;
