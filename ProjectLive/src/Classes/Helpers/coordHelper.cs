@@ -7,12 +7,12 @@ namespace Project_Live.Classes.Helpers
     /// </summary>
     public class coordHelper
     {
-        public string getPosX(string a)
+        public string getPosX(string xy)
         {
             try
             {
                 // With no comma IndexOf gives -1, Substring throws and the result is empty.
-                return a.Substring(0, a.IndexOf(','));
+                return xy.Substring(0, xy.IndexOf(','));
             }
             catch (Exception)
             {
@@ -20,12 +20,12 @@ namespace Project_Live.Classes.Helpers
             }
 
         }
-        public string getPosY(string a)
+        public string getPosY(string xy)
         {
             try
             {
                 // With no comma the whole string comes back as Y.
-                return a.Substring(a.IndexOf(',') + 1);
+                return xy.Substring(xy.IndexOf(',') + 1);
             }
             catch (Exception)
             {
