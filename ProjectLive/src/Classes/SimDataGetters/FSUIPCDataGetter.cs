@@ -183,7 +183,7 @@ namespace Project_Live.Classes.SimDataGetters
                 windAngleDiffRad = windAngleDiffRad * Math.PI / 180;
 
                 // Get headingDiff using windSpeed, plane's airSpeed, and wind angle difference.
-                double headingDiffRad = Math.Asin((windSpeedKts * Math.Sin(windAngleDiffRad)) / Convert.ToDouble(airSpeed));
+                double headingDiffRad = Math.Asin((windSpeedKts * Math.Sin(windAngleDiffRad)) / airSpeed);
 
                 // Convert the headingDiff from rad to deg.
                 double headingDiffDeg = double.IsNaN(headingDiffRad) ? 0 : headingDiffRad * 180 / Math.PI;
