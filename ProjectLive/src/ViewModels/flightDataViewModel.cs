@@ -293,8 +293,7 @@ namespace Project_Live.ViewModels
             // effect at once. The distance text is rebuilt so a changed DTG suffix shows
             // immediately, and dtg follows on the next tick.
             Settings.Default.Save();
-            Settings settings = Settings.Default;
-            updateTimer.Interval = settings.FlightDataInterval;
+            updateTimer.Interval = Settings.Default.FlightDataInterval;
             // As in setFlight, the same airport at both ends shows the not-connected text.
             distance = depSameAsArrival ? notConnected : (Math.Round(distanceNm).ToString() + dtgSuffix);
         }
