@@ -496,15 +496,15 @@ namespace Project_Live.Classes.SimDataGetters
         /// Null units, or units containing "string", make a STRING64 request on DEFINITION.Dummy.
         /// Every call still uses up one definition number and one request ID.
         /// </summary>
-        private void AddRequest(string _sOverrideSimvarRequest, string _sOverrideUnitRequest)
+        private void AddRequest(string _sSimvarName, string _sUnits)
         {
-            bool isString = _sOverrideUnitRequest == null || _sOverrideUnitRequest.ToLower().Contains("string");
+            bool isString = _sUnits == null || _sUnits.ToLower().Contains("string");
             SimvarRequest oSimvarRequest = new SimvarRequest
             {
                 eDef = isString ? DEFINITION.Dummy : (DEFINITION)m_iCurrentDefinition,
                 eRequest = (REQUEST)m_iCurrentRequest,
-                sName = _sOverrideSimvarRequest,
-                sUnits = _sOverrideUnitRequest
+                sName = _sSimvarName,
+                sUnits = _sUnits
             };
             oSimvarRequest.bPending = !RegisterToSimConnect(oSimvarRequest);
             oSimvarRequest.bStillPending = oSimvarRequest.bPending;
