@@ -92,7 +92,7 @@ namespace Project_Live.Classes.SimDataGetters
                 // Object ID filtering applies to every object type except the user aircraft.
                 bObjectIDSelectionEnabled = m_eSimObjectType != SIMCONNECT_SIMOBJECT_TYPE.USER;
                 // Clearing pending state lets the next read tick request every variable again.
-                ClearResquestsPendingState();
+                ClearRequestsPendingState();
             }
         }
 
@@ -105,7 +105,7 @@ namespace Project_Live.Classes.SimDataGetters
             set
             {
                 m_iObjectIdRequest = value;
-                ClearResquestsPendingState();
+                ClearRequestsPendingState();
             }
         }
 
@@ -483,7 +483,7 @@ namespace Project_Live.Classes.SimDataGetters
         /// <summary>
         /// Marks every request answered, so the next read tick sends a fresh request for each.
         /// </summary>
-        private void ClearResquestsPendingState()
+        private void ClearRequestsPendingState()
         {
             foreach (SimvarRequest oSimvarRequest in lSimvarRequests)
             {
