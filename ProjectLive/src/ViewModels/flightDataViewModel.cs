@@ -789,7 +789,7 @@ namespace Project_Live.ViewModels
                 // skipped and the displayed values stay as they were.
                 data = dataGetter.getFlightData();
             }
-            catch (Exception p)
+            catch (Exception)
             {
                 return;
             }
