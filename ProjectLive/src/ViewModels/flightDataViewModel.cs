@@ -75,7 +75,7 @@ namespace Project_Live.ViewModels
         private string prevSharedArr = "";
         private string prevSharedCallsign = "";
         private string prevFlyChronoActive = "false";
-        private RelayCommand _getFlightDataCommand;
+        private RelayCommand _applyFlightDataCommand;
         private RelayCommand _updateAirportsCommand;
         private bool _canExecute = true;
         private string _dataPercentText = "Update Airport Database";
@@ -844,18 +844,18 @@ namespace Project_Live.ViewModels
             setFlight();
         }
 
-        public ICommand getFlightDataCommand
+        public ICommand applyFlightDataCommand
         {
             get
             {
-                if (_getFlightDataCommand == null)
+                if (_applyFlightDataCommand == null)
                 {
-                    _getFlightDataCommand = new RelayCommand(
+                    _applyFlightDataCommand = new RelayCommand(
                         param => { applyFlightData(); },
                         param => _canExecute
                     );
                 }
-                return _getFlightDataCommand;
+                return _applyFlightDataCommand;
             }
         }
         public ICommand updateAirportsCommand
