@@ -47,8 +47,8 @@ namespace Project_Live.ViewModels
         private double _flightPercentDouble;
         private string _depName;
         private string _arrName;
-        private double _distanceInt;
-        private double _dtgInt;
+        private double _distanceNm;
+        private double _dtgNm;
         private string _distance;
         private string _dtg;
         private string _flightPercent;
@@ -71,11 +71,11 @@ namespace Project_Live.ViewModels
         private string sharedArr = "";
         private string sharedCallsign = "";
         private string flyChronoActive = "false";
-        private string _sharedDep = "";
-        private string _sharedArr = "";
-        private string _sharedCallsign = "";
-        private string _flyChronoActive = "false";
-        private RelayCommand _getFlightDataCommand;
+        private string prevSharedDep = "";
+        private string prevSharedArr = "";
+        private string prevSharedCallsign = "";
+        private string prevFlyChronoActive = "false";
+        private RelayCommand _applyFlightDataCommand;
         private RelayCommand _updateAirportsCommand;
         private bool _canExecute = true;
         private string _dataPercentText = "Update Airport Database";
@@ -93,9 +93,9 @@ namespace Project_Live.ViewModels
                 string ixmeRixPath = AppDomain.CurrentDomain.BaseDirectory; 
                 // Both the native SimConnect.dll and the managed assembly must be in the
                 // application folder.
-                bool PMDGHasInterface = File.Exists(ixmeRixPath + "Microsoft.FlightSimulator.SimConnect.dll");
+                bool ManagedHasInterface = File.Exists(ixmeRixPath + "Microsoft.FlightSimulator.SimConnect.dll");
                 bool MSFSHasInterface = File.Exists(ixmeRixPath + "SimConnect.dll");
-                return PMDGHasInterface && MSFSHasInterface;
+                return ManagedHasInterface && MSFSHasInterface;
             }
         }
 
@@ -111,13 +111,13 @@ namespace Project_Live.ViewModels
             // and the managed one under lib\managed.
             string MSFSInterfacePath = SDKDirectory + "\\lib\\";
             string MSFSInterfaceFilePath = MSFSInterfacePath + "SimConnect.dll";
-            string PMDGInterfaceFilePath = MSFSInterfacePath + "managed\\Microsoft.FlightSimulator.SimConnect.dll";
+            string ManagedInterfaceFilePath = MSFSInterfacePath + "managed\\Microsoft.FlightSimulator.SimConnect.dll";
 
             // File.Copy does not overwrite, so if either file already exists in the application
             // folder that copy fails and this returns false.
             bool MSFSCopy = copyFile(MSFSInterfaceFilePath, ixmeRixPath);
-            bool PMDGCopy = copyFile(PMDGInterfaceFilePath, ixmeRixPath);
-            if (!MSFSCopy || !PMDGCopy)
+            bool ManagedCopy = copyFile(ManagedInterfaceFilePath, ixmeRixPath);
+            if (!MSFSCopy || !ManagedCopy)
             {
                 return false;
             }
@@ -293,10 +293,9 @@ namespace Project_Live.ViewModels
             // effect at once. The distance text is rebuilt so a changed DTG suffix shows
             // immediately, and dtg follows on the next tick.
             Settings.Default.Save();
-            Settings settings = Settings.Default;
-            updateTimer.Interval = settings.FlightDataInterval;
+            updateTimer.Interval = Settings.Default.FlightDataInterval;
             // As in setFlight, the same airport at both ends shows the not-connected text.
-            distance = depSameAsArrival ? notConnected : (Math.Round(distanceInt).ToString() + dtgSuffix);
+            distance = depSameAsArrival ? notConnected : (Math.Round(distanceNm).ToString() + dtgSuffix);
         }
         public flightDataModel data { get; set; }
 
@@ -583,29 +582,29 @@ namespace Project_Live.ViewModels
             }
         }
 
-        public double distanceInt
+        public double distanceNm
         {
             get
             {
-                return _distanceInt;
+                return _distanceNm;
             }
             set
             {
-                _distanceInt = value;
-                OnPropertyChanged("distanceInt");
+                _distanceNm = value;
+                OnPropertyChanged("distanceNm");
             }
         }
 
-        public double dtgInt
+        public double dtgNm
         {
             get
             {
-                return _dtgInt;
+                return _dtgNm;
             }
             set
             {
-                _dtgInt = value;
-                OnPropertyChanged("dtgInt");
+                _dtgNm = value;
+                OnPropertyChanged("dtgNm");
             }
         }
 
@@ -790,7 +789,7 @@ namespace Project_Live.ViewModels
                 // skipped and the displayed values stay as they were.
                 data = dataGetter.getFlightData();
             }
-            catch (Exception p)
+            catch (Exception)
             {
                 return;
             }
@@ -820,14 +819,14 @@ namespace Project_Live.ViewModels
                 // tick, so each change made by the other tool is taken once and not on every tick.
                 // Empty and "----" departure or arrival values are ignored, but a change of
                 // callsign alone is enough.
-                if ((sharedDep != _sharedDep && sharedDep != "" && sharedDep != "----") || (sharedArr != _sharedArr && sharedArr != "" && sharedArr != "----") || sharedCallsign != _sharedCallsign)
+                if ((sharedDep != prevSharedDep && sharedDep != "" && sharedDep != "----") || (sharedArr != prevSharedArr && sharedArr != "" && sharedArr != "----") || sharedCallsign != prevSharedCallsign)
                 {
                     setFlightFromSharedData();
                 }
-                _sharedDep = sharedDep;
-                _sharedArr = sharedArr;
-                _sharedCallsign = sharedCallsign;
-                _flyChronoActive = flyChronoActive;
+                prevSharedDep = sharedDep;
+                prevSharedArr = sharedArr;
+                prevSharedCallsign = sharedCallsign;
+                prevFlyChronoActive = flyChronoActive;
             }
         }
 
@@ -845,18 +844,18 @@ namespace Project_Live.ViewModels
             setFlight();
         }
 
-        public ICommand getFlightDataCommand
+        public ICommand applyFlightDataCommand
         {
             get
             {
-                if (_getFlightDataCommand == null)
+                if (_applyFlightDataCommand == null)
                 {
-                    _getFlightDataCommand = new RelayCommand(
+                    _applyFlightDataCommand = new RelayCommand(
                         param => { applyFlightData(); },
                         param => _canExecute
                     );
                 }
-                return _getFlightDataCommand;
+                return _applyFlightDataCommand;
             }
         }
         public ICommand updateAirportsCommand
@@ -957,9 +956,9 @@ namespace Project_Live.ViewModels
             // Distance uses the coordinates just copied, so the copies must come first. A zero
             // distance means the same airport: distance then shows the not-connected text, and
             // setData skips dtg and ETA.
-            distanceInt = getDistance(depLat, depLong, arrLat, arrLong);
-            depSameAsArrival = distanceInt == 0;
-            distance = depSameAsArrival ? notConnected : (Math.Round(distanceInt).ToString() + dtgSuffix);
+            distanceNm = getDistance(depLat, depLong, arrLat, arrLong);
+            depSameAsArrival = distanceNm == 0;
+            distance = depSameAsArrival ? notConnected : (Math.Round(distanceNm).ToString() + dtgSuffix);
             isFlightSet = true;
 
             try
@@ -1023,10 +1022,10 @@ namespace Project_Live.ViewModels
             // from 0 to 1. Example: 150 / 600 = 0.25, so 0.75 is returned. When dtg exceeds the
             // total the result would be negative and is clamped to 0. When departure equals
             // arrival both values are 0, 0/0 is NaN, the comparison fails and 0 is returned.
-            double percentDone = currentDist / finalDist;
-            double percentLeft = 1 - percentDone;
-            if (percentLeft >= 0)
-            { return percentLeft; }
+            double percentLeft = currentDist / finalDist;
+            double percentDone = 1 - percentLeft;
+            if (percentDone >= 0)
+            { return percentDone; }
             return 0;
         }
 
@@ -1036,7 +1035,7 @@ namespace Project_Live.ViewModels
             // last lookup unchanged, so a partly typed code keeps the previous result.
             if (preDep.Length < 3)
             { return; }
-            airport ap = getIcao(preDep);
+            airport ap = getAirport(preDep);
             // A null airportName marks an identifier that is not in the database.
             if (ap.airportName == null)
             {
@@ -1055,7 +1054,7 @@ namespace Project_Live.ViewModels
         {
             if (preArr.Length < 3)
             { return; }
-            airport ap = getIcao(preArr);
+            airport ap = getAirport(preArr);
             if (ap.airportName == null)
             {
                 //set flight failed
@@ -1204,12 +1203,12 @@ namespace Project_Live.ViewModels
                     FlightProgressChanged?.Invoke(this, new EventArgs()); //run the excuted function from subscriber class.
                     if (!depSameAsArrival)
                     {
-                        dtgInt = getDistance(data.planeLat, data.planeLong, arrLat, arrLong);
-                        dtg = Math.Round(dtgInt).ToString() + dtgSuffix;
+                        dtgNm = getDistance(data.planeLat, data.planeLong, arrLat, arrLong);
+                        dtg = Math.Round(dtgNm).ToString() + dtgSuffix;
                     }
                     else
                     {
-                        dtgInt = 0;
+                        dtgNm = 0;
                         dtg = notConnected;
                     }
 
@@ -1256,7 +1255,7 @@ namespace Project_Live.ViewModels
                     }
                     // A dtg of 150 nm over a total of 600 nm gives 0.75, shown as "75" plus the
                     // percentage suffix.
-                    flightPercentDouble = getFlightPercent(dtgInt, distanceInt);
+                    flightPercentDouble = getFlightPercent(dtgNm, distanceNm);
                     int percent = (int)Math.Round(flightPercentDouble * 100);
                     flightPercent = percent.ToString() + percentageSuffix;
                 }
@@ -1409,7 +1408,7 @@ namespace Project_Live.ViewModels
             { return 0; }
             // Nautical miles divided by a speed in knots gives hours: 300 nm at 450 kt is 0.667 h,
             // rounded to 40 minutes.
-            double hoursRemaining = dtgInt / data.groundSpeed;
+            double hoursRemaining = dtgNm / data.groundSpeed;
             hoursRemaining *= 60;
             return (int)Math.Round(hoursRemaining);
         }
@@ -1462,7 +1461,7 @@ namespace Project_Live.ViewModels
             }
         }
 
-        public airport getIcao(string icaoStr)
+        public airport getAirport(string icaoStr)
         {
             // Two characters or fewer are never looked up. Callers treat the empty airport's null
             // name as not found. Keys are stored upper-case, so the lookup upper-cases its input.

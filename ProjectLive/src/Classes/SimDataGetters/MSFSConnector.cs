@@ -92,7 +92,7 @@ namespace Project_Live.Classes.SimDataGetters
                 // Object ID filtering applies to every object type except the user aircraft.
                 bObjectIDSelectionEnabled = m_eSimObjectType != SIMCONNECT_SIMOBJECT_TYPE.USER;
                 // Clearing pending state lets the next read tick request every variable again.
-                ClearResquestsPendingState();
+                ClearRequestsPendingState();
             }
         }
 
@@ -105,7 +105,7 @@ namespace Project_Live.Classes.SimDataGetters
             set
             {
                 m_iObjectIdRequest = value;
-                ClearResquestsPendingState();
+                ClearRequestsPendingState();
             }
         }
 
@@ -483,7 +483,7 @@ namespace Project_Live.Classes.SimDataGetters
         /// <summary>
         /// Marks every request answered, so the next read tick sends a fresh request for each.
         /// </summary>
-        private void ClearResquestsPendingState()
+        private void ClearRequestsPendingState()
         {
             foreach (SimvarRequest oSimvarRequest in lSimvarRequests)
             {
@@ -496,15 +496,15 @@ namespace Project_Live.Classes.SimDataGetters
         /// Null units, or units containing "string", make a STRING64 request on DEFINITION.Dummy.
         /// Every call still uses up one definition number and one request ID.
         /// </summary>
-        private void AddRequest(string _sOverrideSimvarRequest, string _sOverrideUnitRequest)
+        private void AddRequest(string _sSimvarName, string _sUnits)
         {
-            bool isString = _sOverrideUnitRequest == null || _sOverrideUnitRequest.ToLower().Contains("string");
+            bool isString = _sUnits == null || _sUnits.ToLower().Contains("string");
             SimvarRequest oSimvarRequest = new SimvarRequest
             {
                 eDef = isString ? DEFINITION.Dummy : (DEFINITION)m_iCurrentDefinition,
                 eRequest = (REQUEST)m_iCurrentRequest,
-                sName = _sOverrideSimvarRequest,
-                sUnits = _sOverrideUnitRequest
+                sName = _sSimvarName,
+                sUnits = _sUnits
             };
             oSimvarRequest.bPending = !RegisterToSimConnect(oSimvarRequest);
             oSimvarRequest.bStillPending = oSimvarRequest.bPending;
