@@ -124,10 +124,10 @@ namespace IxmeRixStudioInstallerNew {
                 string percentage;
                 string statusText;
                 if (e.TotalBytesToReceive > 1) { // Some hosts don't give us a total-size..
-                    percentage = (Math.Round((double)bytesIn/(double)totalBytes*100)).ToString() + "%";
+                    percentage = (Math.Round((double)bytesIn/totalBytes*100)).ToString() + "%";
                     statusText = ((Math.Round(bytesIn/1000.0, 1)).ToString() + "MB of " + (Math.Round(totalBytes / 1000.0, 1)).ToString() + "MB of libraries downloaded (" +  percentage + ")");
                 } else {
-                    percentage = (Math.Round((double)bytesIn / givenDownloadSize * 100)).ToString() + "%";
+                    percentage = (Math.Round(bytesIn / givenDownloadSize * 100)).ToString() + "%";
                     statusText = ((Math.Round(bytesIn / 1000.0, 1)).ToString() + "MB of " + (Math.Round(givenDownloadSize / 1000.0, 1)).ToString() + "MB of libraries downloaded (" + percentage + ")");
                 }
                 this.statusText = statusText;
